@@ -1,4 +1,4 @@
-using Performance;
+using ParkingGame.Performance;
 using UnityEngine;
 
 /// <summary>

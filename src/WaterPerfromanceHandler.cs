@@ -1,5 +1,5 @@
 using UnityEngine;
-using Performance;
+using ParkingGame.Performance;
 using UnityStandardAssets.Water;
 
 /// <summary>

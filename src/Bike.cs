@@ -1,0 +1,6 @@
+/// <summary>
+/// A bike the player rides.
+/// </summary>
+public class Bike : Vehicle
+{
+}

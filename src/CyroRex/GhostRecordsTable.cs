@@ -1,0 +1,9 @@
+namespace CyroRex
+{
+    /// <summary>
+    /// Table of recorded ghost runs.
+    /// </summary>
+    public class GhostRecordsTable
+    {
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks the recorded state a recorder keeps for one object.
+/// </summary>
+public interface IObjectState
+{
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Kind of a level; LevelTypeManager picks the level's settings by it.
+/// </summary>
+public enum LevelType
+{
+    Parking,
+    Delivery,
+    MiniGame
+}

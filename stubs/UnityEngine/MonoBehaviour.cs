@@ -1,0 +1,98 @@
+// Stand-in for UnityEngine's MonoBehaviour, ScriptableObject and StateMachineBehaviour: script bases with coroutines and Invoke.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public class MonoBehaviour : Behaviour
+    {
+        [NonSerialized] internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
+        [NonSerialized] internal readonly List<PendingInvoke> m_Invokes = new List<PendingInvoke>();
+
+        internal sealed class PendingInvoke { public string method; public double time; public float repeatRate; }
+
+        public bool useGUILayout { get; set; } = true;
+
+        // Runs the routine at once up to its first yield. Refused (null) when the object is inactive, as in Unity.
+        public Coroutine StartCoroutine(IEnumerator routine) => StartCoroutine(routine, null);
+        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            MethodInfo m = EngineHost.FindMessage(GetType(), methodName);
+            if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
+            {
+                Debug.LogError("Coroutine '" + methodName + "' couldn't be started!", this);
+                return null;
+            }
+            if (!CanStartCoroutine()) return null;
+            var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
+            return StartCoroutine(routine, methodName);
+        }
+        Coroutine StartCoroutine(IEnumerator routine, string methodName)
+        {
+            if (routine == null) throw new NullReferenceException("routine is null");
+            if (!CanStartCoroutine()) return null;
+            var c = new Coroutine(this, routine, methodName);
+            m_Coroutines.Add(c);
+            c.Step();
+            return c;
+        }
+        bool CanStartCoroutine()
+        {
+            if (m_GameObject != null && m_GameObject.activeInHierarchy && !m_Destroyed) return true;
+            Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!", this);
+            return false;
+        }
+
+        public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in m_Coroutines.ToArray()) if (c.m_Routine == routine) c.Stop(); }
+        public void StopCoroutine(Coroutine routine) { if (routine != null && routine.m_Owner == this) routine.Stop(); }
+        public void StopCoroutine(string methodName) { foreach (Coroutine c in m_Coroutines.ToArray()) if (c.m_MethodName == methodName) c.Stop(); }
+        public void StopAllCoroutines() { foreach (Coroutine c in m_Coroutines.ToArray()) c.Stop(); }
+
+        // Invoke calls run in the frame's coroutine step once their time is reached.
+        public void Invoke(string methodName, float time) => m_Invokes.Add(new PendingInvoke { method = methodName, time = Time.timeAsDouble + time, repeatRate = -1f });
+        public void InvokeRepeating(string methodName, float time, float repeatRate) => m_Invokes.Add(new PendingInvoke { method = methodName, time = Time.timeAsDouble + time, repeatRate = repeatRate });
+        public void CancelInvoke() => m_Invokes.Clear();
+        public void CancelInvoke(string methodName) => m_Invokes.RemoveAll(i => i.method == methodName);
+        public bool IsInvoking() => m_Invokes.Count > 0;
+        public bool IsInvoking(string methodName) => m_Invokes.Exists(i => i.method == methodName);
+
+        public static void print(object message) => Debug.Log(message);
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            so.name = "";
+            EngineHost.CallMessage(so, "Awake");
+            EngineHost.CallMessage(so, "OnEnable");
+            return so;
+        }
+        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
+        public static ScriptableObject CreateInstance(string className)
+        {
+            foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type t = a.GetType(className);
+                if (t != null && typeof(ScriptableObject).IsAssignableFrom(t)) return CreateInstance(t);
+            }
+            return null;
+        }
+    }
+
+    // The host calls these on a state change, as Unity's animator does.
+    public abstract class StateMachineBehaviour : ScriptableObject
+    {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+        public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
+        public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
+    }
+}

@@ -1,0 +1,178 @@
+// Stand-in for UnityEngine's Time, Random, Debug, LayerMask and Application: clocks, seeded random numbers, console log, layer table.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace UnityEngine
+{
+    // Advanced by EngineHost.RunFrame. Inside FixedUpdate, deltaTime answers fixedDeltaTime, as in Unity.
+    public static class Time
+    {
+        static float s_DeltaTime;
+        static double s_Time, s_UnscaledTime, s_RealTime;
+        internal static bool s_InFixedStep;
+
+        // Kept as doubles and read as floats, as Unity does, so many small steps add up exactly.
+        public static float time => (float)s_Time;
+        public static double timeAsDouble => s_Time;
+        public static float unscaledTime => (float)s_UnscaledTime;
+        public static float deltaTime => s_InFixedStep ? fixedDeltaTime : s_DeltaTime;
+        public static float unscaledDeltaTime { get; private set; }
+        public static float smoothDeltaTime => s_DeltaTime;
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedTime => time;
+        public static float timeSinceLevelLoad => time;
+        public static float realtimeSinceStartup => (float)s_RealTime;
+        public static double realtimeSinceStartupAsDouble => s_RealTime;
+        public static float timeScale { get; set; } = 1f;
+        public static int frameCount { get; private set; }
+        public static float maximumDeltaTime { get; set; } = 0.3333333f;
+
+        internal static void Advance(float dt)
+        {
+            frameCount++;
+            unscaledDeltaTime = dt;
+            s_DeltaTime = dt * timeScale;
+            s_Time += s_DeltaTime;
+            s_UnscaledTime += dt;
+            s_RealTime += dt;
+        }
+
+        internal static void Reset()
+        {
+            s_Time = s_UnscaledTime = s_RealTime = 0.0;
+            s_DeltaTime = unscaledDeltaTime = 0f;
+            fixedDeltaTime = 0.02f;
+            timeScale = 1f;
+            frameCount = 0;
+            s_InFixedStep = false;
+        }
+    }
+
+    // One System.Random inside; InitState(seed) makes a run repeatable. EngineHost.Clear seeds it with 0.
+    public static class Random
+    {
+        static System.Random s_Random = new System.Random(0);
+
+        public static void InitState(int seed) { s_Random = new System.Random(seed); }
+        public static float value => (float)s_Random.NextDouble();
+        // Both ends included.
+        public static float Range(float minInclusive, float maxInclusive)
+        {
+            double t = s_Random.Next(0, int.MaxValue) / (double)(int.MaxValue - 1);
+            return (float)(minInclusive + (maxInclusive - minInclusive) * Math.Min(1.0, t));
+        }
+        // The maximum is excluded; min is returned when max <= min, as in Unity.
+        public static int Range(int minInclusive, int maxExclusive) =>
+            maxExclusive <= minInclusive ? minInclusive : s_Random.Next(minInclusive, maxExclusive);
+        public static Vector3 insideUnitSphere
+        {
+            get
+            {
+                while (true)
+                {
+                    var v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
+                    if (v.sqrMagnitude <= 1f) return v;
+                }
+            }
+        }
+        public static Vector2 insideUnitCircle
+        {
+            get
+            {
+                while (true)
+                {
+                    var v = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
+                    if (v.sqrMagnitude <= 1f) return v;
+                }
+            }
+        }
+        public static Vector3 onUnitSphere => insideUnitSphere.normalized;
+        public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
+    }
+
+    public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+
+    // Writes to the console: Log to standard output, warnings and errors to standard error.
+    public static class Debug
+    {
+        public static void Log(object message) => Write(LogType.Log, message, null);
+        public static void Log(object message, Object context) => Write(LogType.Log, message, context);
+        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args), null);
+        public static void LogWarning(object message) => Write(LogType.Warning, message, null);
+        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message, context);
+        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args), null);
+        public static void LogError(object message) => Write(LogType.Error, message, null);
+        public static void LogError(object message, Object context) => Write(LogType.Error, message, context);
+        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args), null);
+        public static void LogException(Exception exception) => Write(LogType.Exception, exception, null);
+        public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception, context);
+        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
+        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message, null); }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f) { }
+        public static bool isDebugBuild => true;
+
+        static void Write(LogType type, object message, Object context)
+        {
+            string text = message == null ? "Null" : message.ToString();
+            if (type == LogType.Log) Console.Out.WriteLine(text);
+            else Console.Error.WriteLine(type + ": " + text);
+        }
+    }
+
+    [Serializable]
+    public struct LayerMask
+    {
+        static readonly Dictionary<int, string> s_Layers = new Dictionary<int, string>
+        {
+            { 0, "Default" }, { 1, "TransparentFX" }, { 2, "Ignore Raycast" }, { 4, "Water" }, { 5, "UI" },
+            { 8, "Vehicle" },
+        };
+
+        int m_Mask;
+        public int value { get => m_Mask; set => m_Mask = value; }
+        public static implicit operator int(LayerMask mask) => mask.m_Mask;
+        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
+
+        public static int NameToLayer(string layerName)
+        {
+            foreach (KeyValuePair<int, string> p in s_Layers) if (p.Value == layerName) return p.Key;
+            return -1;
+        }
+        public static string LayerToName(int layer) => s_Layers.TryGetValue(layer, out string n) ? n : "";
+        public static int GetMask(params string[] layerNames)
+        {
+            int mask = 0;
+            foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) mask |= 1 << l; }
+            return mask;
+        }
+    }
+
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+
+    public static class Application
+    {
+        // A folder beside the program, created on first use.
+        public static string persistentDataPath
+        {
+            get
+            {
+                string path = Path.Combine(AppContext.BaseDirectory, "PersistentData");
+                Directory.CreateDirectory(path);
+                return path;
+            }
+        }
+        public static string dataPath => AppContext.BaseDirectory;
+        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+        public static string temporaryCachePath => Path.GetTempPath();
+        public static bool isPlaying => true;
+        public static bool isEditor => false;
+        public static bool isMobilePlatform => false;
+        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        public static string version => "1.0";
+        public static int targetFrameRate { get; set; } = -1;
+        public static void Quit() { }
+        public static void OpenURL(string url) { }
+    }
+}

@@ -1,0 +1,184 @@
+using ParkingGame.Gameplay;
+using ParkingGame.Performance;
+using UnityEngine;
+using UnityEngine.AI;
+using UnityStandardAssets.Water;
+using Xunit;
+
+/// <summary>
+/// Vehicles, scenery and device class (jobs 25-33), each started by its own script.
+/// </summary>
+public class VehiclesSceneryTests : SceneTest
+{
+    /// <summary>An image effect on a camera.</summary>
+    private class PostEffect : MonoBehaviour
+    {
+    }
+
+    private static Transform Child(string name, GameObject parent, Vector3 position = default)
+    {
+        Transform t = new GameObject(name).transform;
+        t.SetParent(parent.transform);
+        t.position = position;
+        return t;
+    }
+
+    private static void Near(Quaternion expected, Quaternion actual)
+    {
+        Assert.True(Quaternion.Angle(expected, actual) < 0.01f, $"expected {expected.eulerAngles}, got {actual.eulerAngles}");
+    }
+
+    private static void AssertPinned(Animator animator, AvatarIKGoal goal, Transform target)
+    {
+        Assert.Equal(1f, animator.GetIKPositionWeight(goal));
+        Assert.Equal(1f, animator.GetIKRotationWeight(goal));
+        Assert.Equal(target.position, animator.GetIKPosition(goal));
+    }
+
+    [Fact]
+    public void Job25_CarDriverTurnsTheWheelAndPinsTheHands()
+    {
+        GameObject car = new GameObject("Car");
+        CarController controller = car.AddComponent<CarController>();
+        GameObject body = Child("Driver", car).gameObject;
+        Animator animator = body.AddComponent<Animator>();
+        CarDriver driver = body.AddComponent<CarDriver>();
+        driver.maxSteeringAngle = 90f;
+        driver.steeringWheel = Child("SteeringWheel", car);
+        driver.steeringWheel.localRotation = Quaternion.Euler(20f, 0f, 0f);
+        driver.ikLeftHand = Child("Left", car, new Vector3(-0.2f, 1f, 0.4f));
+        driver.ikRightHand = Child("Right", car, new Vector3(0.2f, 1f, 0.4f));
+        controller.steering = 0.5f;
+        Frames(3);
+        Near(Quaternion.Euler(20f, 0f, 0f) * Quaternion.Euler(0f, 0f, -45f), driver.steeringWheel.localRotation);
+        AssertPinned(animator, AvatarIKGoal.LeftHand, driver.ikLeftHand);
+        AssertPinned(animator, AvatarIKGoal.RightHand, driver.ikRightHand);
+    }
+
+    private static QuadDriver NewQuad(out Drivetrain drivetrain, out Animator animator)
+    {
+        GameObject quad = new GameObject("Quad");
+        quad.AddComponent<CarDynamics>();
+        drivetrain = quad.AddComponent<Drivetrain>();
+        quad.AddComponent<CarController>().steering = -0.5f;
+        GameObject body = Child("Driver", quad).gameObject;
+        QuadDriver driver = body.AddComponent<QuadDriver>();
+        animator = body.GetComponent<Animator>();
+        driver.maxSteerAngle = 30f;
+        driver.steeringBar = Child("Bar", quad);
+        driver.leftHandTarget = Child("Left", quad, new Vector3(-0.3f, 1f, 0.5f));
+        driver.rightHandTarget = Child("Right", quad, new Vector3(0.3f, 1f, 0.5f));
+        drivetrain.gear = 2;
+        return driver;
+    }
+
+    [Fact]
+    public void Job26_QuadDriverSteersDrivesAndPinsTheHands()
+    {
+        QuadDriver driver = NewQuad(out Drivetrain drivetrain, out Animator animator);
+        Frames(2);
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("IDLE"));
+        Near(Quaternion.Euler(0f, -15f, 0f), driver.steeringBar.localRotation);
+        Assert.Equal(-0.5f, animator.GetFloat("STEER"));
+        Assert.True(animator.GetBool("DRIVE"));
+        Assert.False(animator.GetBool("REVERSE"));
+        AssertPinned(animator, AvatarIKGoal.LeftHand, driver.leftHandTarget);
+        AssertPinned(animator, AvatarIKGoal.RightHand, driver.rightHandTarget);
+    }
+
+    [Fact]
+    public void QuadDriverReversesInGearZeroAndBelowAndGoesNeutralWhilePaused()
+    {
+        QuadDriver driver = NewQuad(out Drivetrain drivetrain, out Animator animator);
+        foreach (int gear in new[] { 0, -1 })
+        {
+            drivetrain.gear = gear;
+            Frames(1);
+            Assert.True(animator.GetBool("REVERSE"));
+            Assert.False(animator.GetBool("DRIVE"));
+        }
+        drivetrain.gear = 2;
+        Frames(1);
+        Time.timeScale = 0f;
+        Frames(1);
+        Assert.Equal(0f, animator.GetFloat("STEER"));
+        Assert.False(animator.GetBool("DRIVE"));
+        Assert.False(animator.GetBool("REVERSE"));
+        Near(Quaternion.Euler(0f, -15f, 0f), driver.steeringBar.localRotation);
+    }
+
+    [Fact]
+    public void Job27_BikeBrakeLightsRiseWhileBrakingAndFallAfterRelease()
+    {
+        GameObject bike = new GameObject("Bike");
+        BikeController controller = bike.AddComponent<BikeController>();
+        Material material = new Material(Shader.Find("Standard"));
+        bike.AddComponent<BikeBrakeLights>().brakeLights = material;
+        Frames(1);
+        Assert.Equal(0.01f, material.GetFloat("_Intensity"));
+        controller.brakeKey = true;
+        Frames(3);
+        Assert.Equal(0.6f, material.GetFloat("_Intensity"), 3);
+        Frames(10);
+        Assert.Equal(1.2f, material.GetFloat("_Intensity"), 3);
+        controller.brakeKey = false;
+        Frames(2);
+        Assert.Equal(0.8f, material.GetFloat("_Intensity"), 3);
+        Frames(10);
+        Assert.Equal(0f, material.GetFloat("_Intensity"), 3);
+    }
+
+    [Fact]
+    public void Job28_NavmeshObstacleShrinksWithTheVehiclesSpeed()
+    {
+        GameObject car = new GameObject("Car");
+        Rigidbody body = car.AddComponent<Rigidbody>();
+        car.AddComponent<Car>();
+        NavMeshObstacle obstacle = car.AddComponent<NavMeshObstacle>();
+        obstacle.size = new Vector3(2f, 2f, 4f);
+        obstacle.carvingMoveThreshold = 10f;
+        car.AddComponent<CarNavmeshObstacleDynamics>();
+        body.velocity = new Vector3(3f, 0f, 4f);
+        Frames(1);
+        Assert.Equal(new Vector3(1f, 1f, 2f), obstacle.size);
+        body.velocity = new Vector3(0f, 0f, 12f);
+        Frames(1);
+        Assert.Equal(Vector3.zero, obstacle.size);
+    }
+
+    private static BoatBehaviour NewBoat(out ParticleSystem particle, params Vector3[] route)
+    {
+        GameObject boat = new GameObject("Boat");
+        BoatBehaviour behaviour = boat.AddComponent<BoatBehaviour>();
+        behaviour.speed = 5f;
+        behaviour.waitTime = 1f;
+        behaviour.particle = particle = Child("Wake", boat).gameObject.AddComponent<ParticleSystem>();
+        behaviour.movementRoute = new Transform[route.Length];
+        for (int i = 0; i < route.Length; i++)
+        {
+            behaviour.movementRoute[i] = new GameObject("Node" + i).transform;
+            behaviour.movementRoute[i].position = route[i];
+        }
+        // The last node faces back along the route, as a boat starting there sails.
+        behaviour.movementRoute[route.Length - 1].rotation = Quaternion.Euler(0f, 180f, 0f);
+        return behaviour;
+    }
+
+    [Fact]
+    public void Job29_BoatWaitsAtARouteEndThenSailsTurningTowardTheNextNode()
+    {
+        BoatBehaviour boat = NewBoat(out ParticleSystem particle, Vector3.zero, new Vector3(10f, 0f, 30f), new Vector3(10f, 0f, 60f));
+        Frames(1);
+        Assert.True(boat.IsWaiting);
+        Assert.False(particle.isPlaying);
+        Assert.Equal(0, boat.direction);
+        Assert.Equal(Vector3.zero, boat.transform.position);
+        Frames(50);
+        Assert.False(boat.IsWaiting);
+        Assert.True(particle.isPlaying);
+        Frames(100);
+        Vector3 p = boat.transform.position;
+        Assert.True(p.z > 5f && p.x > 0.1f, "sails on, turning toward node 1: " + p);
+        Assert.True(boat.transform.eulerAngles.y > 1f);
+    }
+}

@@ -1,0 +1,260 @@
+using ParkingGame.Gameplay;
+using ParkingGame.Waypoints;
+using UnityEngine;
+using Xunit;
+
+public class WaypointsTests : SceneTest
+{
+    private readonly GameManager game;
+    private readonly WaypointManager waypoints;
+    private readonly PointsOfInterestManager pois;
+
+    public WaypointsTests()
+    {
+        game = NewGameManager();
+        waypoints = new GameObject("Waypoints").AddComponent<WaypointManager>();
+        pois = new GameObject("POIs").AddComponent<PointsOfInterestManager>();
+    }
+
+    private T Add<T>(string name, Vector3 position) where T : Waypoint
+    {
+        GameObject go = new GameObject(name);
+        go.transform.position = position;
+        T waypoint = go.AddComponent<T>();
+        waypoints.waypoints.Add(waypoint);
+        return waypoint;
+    }
+
+    private static void Visit(Component target)
+    {
+        target.gameObject.SendMessage("OnTriggerEnter", VehicleCollider());
+    }
+
+    /// <summary>A trailer with n attach points, set up before its Awake as a scene would.</summary>
+    private static BicycleTrailer Trailer(int points)
+    {
+        GameObject go = new GameObject("Trailer");
+        go.SetActive(false);
+        BicycleTrailer trailer = go.AddComponent<BicycleTrailer>();
+        trailer.attachingPoints = new System.Collections.Generic.List<Transform>();
+        for (int i = 0; i < points; i++)
+        {
+            trailer.attachingPoints.Add(new GameObject("Point" + i).transform);
+        }
+        go.SetActive(true);
+        return trailer;
+    }
+
+    private static Transform Bike(Transform parent)
+    {
+        Transform bike = new GameObject("Bike").transform;
+        bike.SetParent(parent);
+        bike.gameObject.AddComponent<BicycleVehcileFollow>();
+        return bike;
+    }
+
+    private static void Near(Vector3 expected, Vector3 actual)
+    {
+        Assert.True(Vector3.Distance(expected, actual) < 0.01f, expected + " != " + actual);
+    }
+
+    private void Load()
+    {
+        Frames(1);
+        game.LoadLevel();
+    }
+
+    [Fact]
+    public void BikeFollowsItsCheckpointOntoTheTrailerAndBackOnRestart()
+    {
+        BikeCheckpoint checkpoint = Add<BikeCheckpoint>("CP", Vector3.zero);
+        checkpoint.bikes = new Transform[0];
+        Transform bike = Bike(checkpoint.transform);
+        BicycleTrailer trailer = Trailer(1);
+        Load();
+
+        Visit(checkpoint);
+        Assert.Same(trailer.attachingPoints[0], bike.parent);
+        game.RestartGame();
+        Assert.Same(checkpoint.transform, bike.parent);
+    }
+
+    [Fact]
+    public void BikeUnderAnotherWaypointStays()
+    {
+        Waypoint plain = Add<Waypoint>("WP", Vector3.zero);
+        BikeCheckpoint checkpoint = Add<BikeCheckpoint>("CP", Vector3.zero);
+        checkpoint.bikes = new Transform[0];
+        Transform underPlain = Bike(plain.transform);
+        Transform underCheckpoint = Bike(checkpoint.transform);
+        Trailer(2);
+        Load();
+
+        Visit(plain);
+        Assert.Same(plain.transform, underPlain.parent);
+        Assert.Same(checkpoint.transform, underCheckpoint.parent);
+    }
+
+    /// <summary>Saves a checkpoint with two bikes as the editor does, then loads it into a new one.</summary>
+    private BikeCheckpoint LoadBikeLevel()
+    {
+        BikeCheckpoint editor = new GameObject("BikeCP").AddComponent<BikeCheckpoint>();
+        for (int i = 0; i < 2; i++)
+        {
+            Transform bike = new GameObject("Bike").transform;
+            bike.SetParent(editor.transform);
+            bike.position = new Vector3(i + 1, 0, 5);
+            bike.eulerAngles = new Vector3(0, 90, 0);
+        }
+        GameFlowTests.SaveLevel("waypointsBikeLevel", editor);
+        Object.DestroyImmediate(editor.gameObject);
+
+        BikeCheckpoint checkpoint = Add<BikeCheckpoint>("BikeCP", Vector3.zero);
+        checkpoint.bikePrefab = new GameObject("BikePrefab");
+        Load();
+        return checkpoint;
+    }
+
+    [Fact]
+    public void BikeCheckpointCreatesSavedBikesAndAttachesThemUntilRestart()
+    {
+        BicycleTrailer trailer = Trailer(2);
+        BikeCheckpoint checkpoint = LoadBikeLevel();
+        Assert.Equal(2, checkpoint.bikes.Length);
+        Assert.Same(checkpoint.transform, checkpoint.bikes[1].parent);
+        Near(new Vector3(2, 0, 5), checkpoint.bikes[1].position);
+        Near(new Vector3(0, 90, 0), checkpoint.bikes[1].eulerAngles);
+
+        Visit(checkpoint);
+        Assert.Same(trailer.attachingPoints[0], checkpoint.bikes[0].parent);
+        Assert.Same(trailer.attachingPoints[1], checkpoint.bikes[1].parent);
+
+        game.RestartGame();
+        Assert.Same(checkpoint.transform, checkpoint.bikes[1].parent);
+        Near(new Vector3(2, 0, 5), checkpoint.bikes[1].position);
+    }
+
+    [Fact]
+    public void SecondVisitOfBikeCheckpointDetachesTheBikes()
+    {
+        BicycleTrailer trailer = Trailer(2);
+        BikeCheckpoint checkpoint = LoadBikeLevel();
+        Visit(checkpoint);
+        Visit(checkpoint);
+        Assert.True(checkpoint.IsVisited);
+        Assert.Same(checkpoint.transform, checkpoint.bikes[0].parent);
+        Near(new Vector3(1, 0, 5), checkpoint.bikes[0].position);
+        Assert.Equal(0, trailer.avalableSpaceIndex);
+    }
+
+    [Fact]
+    public void BlockingWallsShowAndHideWithTheirWaypoint()
+    {
+        Waypoint waypoint = Add<Waypoint>("WP", Vector3.zero);
+        GameObject shown = Wall(false), hidden = Wall(true);
+        Load();
+        Assert.False(shown.activeSelf);
+        Assert.True(hidden.activeSelf);
+
+        Visit(waypoint);
+        Assert.True(shown.activeSelf);
+        Assert.False(hidden.activeSelf);
+
+        game.RestartGame();
+        Assert.False(shown.activeSelf);
+        Assert.True(hidden.activeSelf);
+    }
+
+    private static GameObject Wall(bool deactivate)
+    {
+        GameObject go = new GameObject("Wall");
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        BlockingWall wall = go.AddComponent<BlockingWall>();
+        wall.waypointIndex = 0;
+        wall.deActivateAfterWaypointVisited = deactivate;
+        return go;
+    }
+
+    private WaypointArrow Arrows()
+    {
+        new GameObject("Car").AddComponent<Vehicle>();
+        WaypointArrow arrows = new GameObject("Arrows").AddComponent<WaypointArrow>();
+        arrows.gameplayArrowPrefab = new GameObject("ArrowPrefab");
+        arrows.gameplayArrowPrefab.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        arrows.carCameraTransform = new GameObject("Camera").transform;
+        arrows.waypointArrowColor = Color.green;
+        return arrows;
+    }
+
+    private static Vector3 Forward(WaypointArrow arrows, int index)
+    {
+        return arrows.transform.GetChild(index).forward;
+    }
+
+    private static Renderer Model(WaypointArrow arrows, int index)
+    {
+        return arrows.transform.GetChild(index).GetComponent<Renderer>();
+    }
+
+    [Fact]
+    public void ArrowsPointAtWaypointsAndPoisTurnOverFramesAndHideAtTheEnd()
+    {
+        Waypoint first = Add<Waypoint>("WP0", new Vector3(10, 0, 0));
+        Add<Waypoint>("WP1", new Vector3(0, 0, -10));
+        PointOfInterest poi = new GameObject("POI").AddComponent<PointOfInterest>();
+        poi.transform.position = new Vector3(-10, 0, 0);
+        pois.points.Add(poi);
+        WaypointArrow arrows = Arrows();
+        Load();
+        Assert.Equal(2, arrows.transform.childCount);
+
+        Frames(1);
+        float turned = Vector3.Dot(Forward(arrows, 0), Vector3.right);
+        Assert.InRange(turned, 0.05f, 0.5f);
+        Frames(80);
+        Near(Vector3.right, Forward(arrows, 0));
+        Near(Vector3.left, Forward(arrows, 1));
+
+        Visit(first);
+        Frames(80);
+        Near(Vector3.back, Forward(arrows, 0));
+
+        Visit(poi);
+        Frames(1);
+        Assert.Equal(Color.clear, Model(arrows, 1).material.color);
+
+        game.FinishGame();
+        Assert.False(Model(arrows, 0).enabled);
+        Assert.False(Model(arrows, 1).enabled);
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void AfterTheLastWaypointTheArrowGoesToTheFinishOrToNothingWhenItIsHidden(bool hideFinish)
+    {
+        Waypoint last = Add<Waypoint>("WP0", new Vector3(10, 0, 0));
+        new GameObject("Finish").AddComponent<GameFinishMonitor>().transform.position = new Vector3(0, 0, -10);
+        WaypointArrow arrows = Arrows();
+        arrows.finishArrowColor = Color.red;
+        if (hideFinish)
+        {
+            VehicleType car = Settings.GameSettings.Instance.levelSettings.VehicleType;
+            arrows.arrowOffsets.Add(new WaypointArrow.ArrowOffset { car = car, disableFinishArrow = true });
+        }
+        Load();
+
+        Visit(last);
+        Frames(80);
+        if (hideFinish)
+        {
+            Assert.Equal(Color.clear, Model(arrows, 0).material.color);
+        }
+        else
+        {
+            Near(Vector3.back, Forward(arrows, 0));
+            Assert.True(Model(arrows, 0).material.color.r > 0.99f);
+        }
+    }
+}
