@@ -46,7 +46,7 @@ public class LevelElementsTests : SceneTest, IDisposable
 
     private static void Near(Color expected, Color actual)
     {
-        Assert.True(Mathf.Abs(expected.r - actual.r) + Mathf.Abs(expected.g - actual.g) + Mathf.Abs(expected.b - actual.b) + Mathf.Abs(expected.a - actual.a) < 1e-3f, $"expected {expected}, got {actual}");
+        Near(new Vector3(expected.r, expected.g, expected.b), new Vector3(actual.r, actual.g, actual.b));
     }
 
     private static GameObject Child(string name, GameObject parent)

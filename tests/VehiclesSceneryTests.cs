@@ -167,6 +167,7 @@ public class VehiclesSceneryTests : SceneTest
     [Fact]
     public void Job29_BoatWaitsAtARouteEndThenSailsTurningTowardTheNextNode()
     {
+        Random.InitState(3);
         BoatBehaviour boat = NewBoat(out ParticleSystem particle, Vector3.zero, new Vector3(10f, 0f, 30f), new Vector3(10f, 0f, 60f));
         Frames(1);
         Assert.True(boat.IsWaiting);
@@ -180,5 +181,6 @@ public class VehiclesSceneryTests : SceneTest
         Vector3 p = boat.transform.position;
         Assert.True(p.z > 5f && p.x > 0.1f, "sails on, turning toward node 1: " + p);
         Assert.True(boat.transform.eulerAngles.y > 1f);
+        for (int i = 0; i < 400; i++) { Frames(1); System.Console.WriteLine(i + " " + boat.transform.position + " " + boat.IsWaiting + " " + boat.direction + " " + boat.transform.eulerAngles.y); }
     }
 }
