@@ -69,7 +69,7 @@ public class LevelElementsTests : SceneTest, IDisposable
         sphere.center = new Vector3(1, 2, 3);
         WriteLevel(birds);
         sphere.radius = 1;
-        sphere.center = Vector3.zero;
+        sphere.center = Vector3.one;
 
         go.SendMessage("OnTriggerEnter", VehicleCollider());
         Assert.True(animator.GetBool("Triggered"));
@@ -86,8 +86,7 @@ public class LevelElementsTests : SceneTest, IDisposable
     public void Job2_BlockingWallAnimatesSharedMaterialAndKeepsParams()
     {
         GameManager gm = NewGameManager();
-        Material pointing = new Material(Shader.Find("Particles/Additive"));
-        Material scaling = new Material(Shader.Find("Particles/Additive"));
+        Material pointing = new Material(Shader.Find("Unlit")), scaling = new Material(pointing);
         BlockingWall NewWall(string name, Material mat, BlockingWall.AnimationType type)
         {
             GameObject go = new GameObject(name);
@@ -119,8 +118,7 @@ public class LevelElementsTests : SceneTest, IDisposable
         wall.waypointIndex = 2;
         wall.deActivateAfterWaypointVisited = true;
         WriteLevel(wall);
-        box.size = Vector3.one;
-        box.center = Vector3.zero;
+        box.size = box.center = Vector3.one;
         wall.waypointIndex = -1;
         wall.deActivateAfterWaypointVisited = false;
         gm.LoadLevel();
@@ -148,18 +146,18 @@ public class LevelElementsTests : SceneTest, IDisposable
     {
         (HintsTrigger trigger, GameObject hint) = NewHint();
         BoxCollider car = VehicleCollider();
-        trigger.gameObject.SendMessage("OnTriggerEnter", car);
+        trigger.SendMessage("OnTriggerEnter", car);
         Assert.True(hint.activeSelf);
         hint.SetActive(false);
-        trigger.gameObject.SendMessage("OnTriggerEnter", car);
+        trigger.SendMessage("OnTriggerEnter", car);
         Assert.False(hint.activeSelf);
 
         trigger.ResetObjectState();
-        trigger.gameObject.SendMessage("OnTriggerEnter", car);
+        trigger.SendMessage("OnTriggerEnter", car);
         Assert.True(hint.activeSelf);
         hint.SetActive(false);
         trigger.LoadElementParameters(trigger.SaveElementParameters());
-        trigger.gameObject.SendMessage("OnTriggerEnter", car);
+        trigger.SendMessage("OnTriggerEnter", car);
         Assert.True(hint.activeSelf);
     }
 
@@ -241,7 +239,7 @@ public class LevelElementsTests : SceneTest, IDisposable
         DeliveryPoint point = go.AddComponent<DeliveryPoint>();
         point.model = Child("Model", go).transform;
         GameObject area = Child("Area", go);
-        area.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Particles/Additive"));
+        area.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit"));
         point.particle = area.AddComponent<ParticleWaypointVisual>();
         point.particleColor = Color.red;
         point.maxRequiredSpeed = 5;
@@ -263,8 +261,7 @@ public class LevelElementsTests : SceneTest, IDisposable
         point.model.localPosition = new Vector3(0, 0, 2);
         point.model.localRotation = Quaternion.Euler(0, 45, 0);
         WriteLevel(point);
-        box.size = Vector3.one;
-        box.center = point.model.localPosition = Vector3.zero;
+        box.size = box.center = point.model.localPosition = Vector3.one;
         point.model.localRotation = Quaternion.identity;
 
         gm.LoadLevel();
@@ -285,7 +282,7 @@ public class LevelElementsTests : SceneTest, IDisposable
         Assert.True(map.highlight.activeSelf);
         Near(new Vector3(10, 0, 20), map.highlight.transform.position);
         Assert.Equal(0, finished);
-        point.gameObject.SendMessage("OnTriggerEnter", VehicleCollider());
+        point.SendMessage("OnTriggerEnter", VehicleCollider());
         vehicle.Velocity = 8;
         Frames(2);
         Assert.Equal(0, finished);
@@ -306,12 +303,8 @@ public class LevelElementsTests : SceneTest, IDisposable
         Car car = carObject.AddComponent<Car>();
         GameObject[] Lights(string name, bool on)
         {
-            var lights = new GameObject[3];
-            for (int i = 0; i < 3; i++)
-            {
-                lights[i] = new GameObject(name + i);
-                lights[i].SetActive(on);
-            }
+            var lights = new[] { new GameObject(name + 0), new GameObject(name + 1), new GameObject(name + 2) };
+            Array.ForEach(lights, l => l.SetActive(on));
             return lights;
         }
         GameObject go = new GameObject("DelayStart");
@@ -428,11 +421,8 @@ public class LevelElementsTests : SceneTest, IDisposable
 
     private static void AssertConfig(bool map, ScoringMode scoring, TimeFlow flow, TimeoutBehaviour timeout)
     {
-        GameConfig config = GameConfigDataManager.Instance.Config;
-        Assert.Equal(map, Minimap.isMapEnabled);
-        Assert.Equal(scoring, config.ScoringMode);
-        Assert.Equal(flow, config.TimeSettings.TimeFlow);
-        Assert.Equal(timeout, config.TimeSettings.TimeoutBehaviour);
+        GameConfig c = GameConfigDataManager.Instance.Config;
+        Assert.Equal((map, scoring, flow, timeout), (Minimap.isMapEnabled, c.ScoringMode, c.TimeSettings.TimeFlow, c.TimeSettings.TimeoutBehaviour));
     }
 
     [Fact]
@@ -475,7 +465,7 @@ public class LevelElementsTests : SceneTest, IDisposable
     {
         (GameManager gm, DeliveryPoint point, Vehicle vehicle) = NewDelivery();
         gm.LoadLevel();
-        point.gameObject.SendMessage("OnTriggerEnter", VehicleCollider());
+        point.SendMessage("OnTriggerEnter", VehicleCollider());
         vehicle.Velocity = 5;
         Frames(3);
         Assert.Equal(GameState.Playing, gm.GameState);
@@ -485,7 +475,7 @@ public class LevelElementsTests : SceneTest, IDisposable
     public void HintsTriggerIgnoresOtherLayers()
     {
         (HintsTrigger trigger, GameObject hint) = NewHint();
-        trigger.gameObject.SendMessage("OnTriggerEnter", new GameObject("Rock").AddComponent<BoxCollider>());
+        trigger.SendMessage("OnTriggerEnter", new GameObject("Rock").AddComponent<BoxCollider>());
         Assert.False(hint.activeSelf);
     }
 

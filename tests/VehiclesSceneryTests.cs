@@ -68,7 +68,6 @@ public class VehiclesSceneryTests : SceneTest
         driver.steeringBar = Child("Bar", quad);
         driver.leftHandTarget = Child("Left", quad, new Vector3(-0.3f, 1f, 0.5f));
         driver.rightHandTarget = Child("Right", quad, new Vector3(0.3f, 1f, 0.5f));
-        drivetrain.gear = 2;
         return driver;
     }
 
@@ -146,8 +145,10 @@ public class VehiclesSceneryTests : SceneTest
         Assert.Equal(Vector3.zero, obstacle.size);
     }
 
-    private static BoatBehaviour NewBoat(out ParticleSystem particle, params Vector3[] route)
+    /// <summary>A boat on a three-node route bending right, waiting up to a second at the ends.</summary>
+    private static BoatBehaviour NewBoat(out ParticleSystem particle)
     {
+        Vector3[] route = { Vector3.zero, new Vector3(10f, 0f, 30f), new Vector3(10f, 0f, 60f) };
         GameObject boat = new GameObject("Boat");
         BoatBehaviour behaviour = boat.AddComponent<BoatBehaviour>();
         behaviour.speed = 5f;
@@ -168,19 +169,110 @@ public class VehiclesSceneryTests : SceneTest
     public void Job29_BoatWaitsAtARouteEndThenSailsTurningTowardTheNextNode()
     {
         Random.InitState(3);
-        BoatBehaviour boat = NewBoat(out ParticleSystem particle, Vector3.zero, new Vector3(10f, 0f, 30f), new Vector3(10f, 0f, 60f));
+        BoatBehaviour boat = NewBoat(out ParticleSystem particle);
         Frames(1);
         Assert.True(boat.IsWaiting);
         Assert.False(particle.isPlaying);
-        Assert.Equal(0, boat.direction);
         Assert.Equal(Vector3.zero, boat.transform.position);
-        Frames(50);
+        Frames(20);
         Assert.False(boat.IsWaiting);
         Assert.True(particle.isPlaying);
         Frames(100);
         Vector3 p = boat.transform.position;
-        Assert.True(p.z > 5f && p.x > 0.1f, "sails on, turning toward node 1: " + p);
-        Assert.True(boat.transform.eulerAngles.y > 1f);
-        for (int i = 0; i < 400; i++) { Frames(1); System.Console.WriteLine(i + " " + boat.transform.position + " " + boat.IsWaiting + " " + boat.direction + " " + boat.transform.eulerAngles.y); }
+        Assert.True(p.z > 5f && p.x > 1f && boat.transform.eulerAngles.y > 10f, "sails turning toward node 1: " + p);
+    }
+
+    [Fact]
+    public void BoatTurnsBackAtTheRouteEndAfterItsWait()
+    {
+        Random.InitState(3);
+        BoatBehaviour boat = NewBoat(out ParticleSystem particle);
+        Frames(320);
+        Assert.True(boat.IsWaiting);
+        Assert.False(particle.isPlaying);
+        Assert.Equal(-1, boat.direction);
+        Assert.Equal(boat.movementRoute[2].position, boat.transform.position);
+        Frames(100);
+        Assert.False(boat.IsWaiting);
+        Assert.True(boat.transform.position.z < 55f);
+    }
+
+    [Fact]
+    public void Job30_PostEffectsOfTheDeviceClassOrFasterAreDestroyedAtStart()
+    {
+        new GameObject("Device").AddComponent<DevicePerformance>().SetPerformanceClass(DevicePerformanceClass.Low);
+        GameObject camera = new GameObject("Camera");
+        PostEffect[] effects = { camera.AddComponent<PostEffect>(), camera.AddComponent<PostEffect>(), camera.AddComponent<PostEffect>() };
+        PostEffectsPerformanceHandler handler = camera.AddComponent<PostEffectsPerformanceHandler>();
+        handler.effectsToRemove = new[]
+        {
+            new PostEffectsPerformanceHandler.PerformanceEffectBehaviour { performanceClass = DevicePerformanceClass.Medium, component = effects[0] },
+            new PostEffectsPerformanceHandler.PerformanceEffectBehaviour { performanceClass = DevicePerformanceClass.Low, component = effects[1] },
+            new PostEffectsPerformanceHandler.PerformanceEffectBehaviour { performanceClass = DevicePerformanceClass.VeryLow, component = effects[2] },
+        };
+        Frames(1);
+        Assert.True(effects[0] == null);
+        Assert.True(effects[1] == null);
+        Assert.True(effects[2] != null);
+    }
+
+    private static Water NewWater()
+    {
+        GameObject go = new GameObject("Water");
+        Water water = go.AddComponent<Water>();
+        go.AddComponent<WaterPerfromanceHandler>().performanceClassSettings = new[]
+        {
+            new WaterPerfromanceHandler.WaterPerformanceSettings { performanceClass = DevicePerformanceClass.Low, waterMode = Water.WaterMode.Simple, textureSize = 128 },
+            new WaterPerfromanceHandler.WaterPerformanceSettings { performanceClass = DevicePerformanceClass.High, waterMode = Water.WaterMode.Reflective, textureSize = 512 },
+        };
+        return water;
+    }
+
+    [Fact]
+    public void Job31_WaterFollowsTheDeviceClassWhenItInitialisesAndChanges()
+    {
+        DevicePerformance device = new GameObject("Device").AddComponent<DevicePerformance>();
+        Water water = NewWater();
+        Frames(1);
+        Assert.Equal(Water.WaterMode.Refractive, water.waterMode);
+        device.SetPerformanceClass(DevicePerformanceClass.High);
+        Assert.Equal(Water.WaterMode.Reflective, water.waterMode);
+        Assert.Equal(512, water.textureSize);
+        device.SetPerformanceClass(DevicePerformanceClass.Low);
+        Assert.Equal(Water.WaterMode.Simple, water.waterMode);
+        Assert.Equal(128, water.textureSize);
+    }
+
+    [Fact]
+    public void WaterKeepsItsSettingsWhenNoEntryMatchesTheClass()
+    {
+        new GameObject("Device").AddComponent<DevicePerformance>().SetPerformanceClass(DevicePerformanceClass.VeryHigh);
+        Water water = NewWater();
+        Frames(1);
+        Assert.Equal(Water.WaterMode.Refractive, water.waterMode);
+        Assert.Equal(256, water.textureSize);
+    }
+
+    [Fact]
+    public void Job32_OneShotCameraObjectIsDestroyedAtStart()
+    {
+        GameObject go = new GameObject("SnapshotCamera");
+        go.AddComponent<Camera>();
+        go.AddComponent<DestroyOnLoad>();
+        Frames(1);
+        Assert.True(go == null);
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    [Fact]
+    public void Job33_RuntimeBatchingCombinesAtStartKeepingTheChildren()
+    {
+        GameObject root = new GameObject("Buildings");
+        Child("House", root);
+        Child("Shop", root);
+        root.AddComponent<RuntimeBatching>();
+        Frames(1);
+        Assert.Empty(EngineHost.Exceptions);
+        Assert.Equal(2, root.transform.childCount);
     }
 }

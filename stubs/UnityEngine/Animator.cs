@@ -6,9 +6,6 @@ using System.Text;
 namespace UnityEngine
 {
     public enum AvatarIKGoal { LeftFoot = 0, RightFoot = 1, LeftHand = 2, RightHand = 3 }
-    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
-    public enum AnimatorCullingMode { AlwaysAnimate = 0, CullUpdateTransforms = 1, CullCompletely = 2 }
-    public enum AnimatorUpdateMode { Normal = 0, AnimatePhysics = 1, UnscaledTime = 2 }
 
     public struct AnimatorStateInfo
     {
@@ -21,15 +18,10 @@ namespace UnityEngine
         public float normalizedTime => m_NormalizedTime;
         public float length => m_Length;
         public float speed => m_Speed;
-        public float speedMultiplier => 1f;
-        public int tagHash => 0;
-        public bool loop => false;
         public bool IsName(string name) { int h = Animator.StringToHash(name); return h == m_FullPath || h == m_ShortName; }
-        public bool IsTag(string tag) => false;
     }
 
     public class RuntimeAnimatorController : Object { }
-    public class Avatar : Object { }
 
     public class Animator : Behaviour
     {
@@ -49,12 +41,6 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
         public bool applyRootMotion { get; set; }
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public Avatar avatar { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
-        public AnimatorUpdateMode updateMode { get; set; }
-        public bool isInitialized => true;
-        public bool isHuman => true;
-        public int layerCount => 1;
 
         // CRC-32 of the UTF-8 name, as Unity uses; the name is remembered to tell full paths from short names.
         public static int StringToHash(string name)
@@ -72,7 +58,6 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) => m_Floats[StringToHash(name)] = value;
         public void SetFloat(int id, float value) => m_Floats[id] = value;
-        public void SetFloat(string name, float value, float dampTime, float deltaTime) => SetFloat(name, value);
         public float GetFloat(string name) => GetFloat(StringToHash(name));
         public float GetFloat(int id) => m_Floats.TryGetValue(id, out float v) ? v : 0f;
         public void SetInteger(string name, int value) => m_Ints[StringToHash(name)] = value;
@@ -110,22 +95,10 @@ namespace UnityEngine
             float time = float.IsNegativeInfinity(normalizedTime) ? (current.m_FullPath == full ? current.m_NormalizedTime : 0f) : normalizedTime;
             m_States[layer] = new AnimatorStateInfo { m_FullPath = full, m_ShortName = shortHash, m_NormalizedTime = time, m_Length = 1f, m_Speed = 1f };
         }
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) =>
-            Play(stateName, layer, normalizedTimeOffset);
-        public void CrossFade(int stateHashName, float normalizedTransitionDuration, int layer = -1, float normalizedTimeOffset = float.NegativeInfinity) =>
-            Play(stateHashName, layer, normalizedTimeOffset);
-
         static string LayerName(int layer) => layer == 0 ? "Base Layer" : "Layer " + layer;
-        public string GetLayerName(int layerIndex) => LayerName(layerIndex);
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
             m_States.TryGetValue(layerIndex, out AnimatorStateInfo s) ? s : new AnimatorStateInfo { m_Length = 1f, m_Speed = 1f };
-        public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
-        public bool IsInTransition(int layerIndex) => false;
-        public float GetLayerWeight(int layerIndex) => layerIndex == 0 ? 1f : 0f;
-        public void SetLayerWeight(int layerIndex, float weight) { }
-        public void Rebind() { }
-        public void Update(float deltaTime) { }
 
         public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) => m_IKPositions[(int)goal] = goalPosition;
         public Vector3 GetIKPosition(AvatarIKGoal goal) => m_IKPositions.TryGetValue((int)goal, out Vector3 v) ? v : transform.position;

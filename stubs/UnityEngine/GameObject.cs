@@ -13,7 +13,6 @@ namespace UnityEngine
 
         public int layer;
         public string tag = "Untagged";
-        public bool isStatic;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
@@ -41,7 +40,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf { get { CheckAlive(); return m_ActiveSelf; } }
         public bool activeInHierarchy => !m_Destroyed && m_ActiveSelf && (m_Transform.m_Parent == null || m_Transform.m_Parent.m_GameObject.activeInHierarchy);
-        public SceneManagement.Scene scene => SceneManagement.SceneManager.GetActiveScene();
 
         // Using a destroyed object throws, as in Unity.
         internal void CheckAlive()
@@ -151,59 +149,18 @@ namespace UnityEngine
             if (!EngineHost.SendMessageTo(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!", this);
         }
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool any = false;
-            for (Transform t = m_Transform; t != null; t = t.m_Parent) any |= EngineHost.SendMessageTo(t.gameObject, methodName, value);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!", this);
-        }
-        public void BroadcastMessage(string methodName, object parameter = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            if (!Broadcast(methodName, parameter) && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!", this);
-        }
-        bool Broadcast(string methodName, object parameter)
-        {
-            if (!activeInHierarchy) return false;
-            bool any = EngineHost.SendMessageTo(this, methodName, parameter);
-            foreach (Transform child in m_Transform.m_Children.ToArray()) any |= child.gameObject.Broadcast(methodName, parameter);
-            return any;
-        }
-
-        // Find sees active objects only; a name with '/' is a path from a root.
+        // Find sees active objects only.
         public static GameObject Find(string name)
         {
-            if (name.Contains("/"))
-            {
-                string path = name.TrimStart('/');
-                int slash = path.IndexOf('/');
-                string rootName = slash < 0 ? path : path.Substring(0, slash);
-                foreach (GameObject go in EngineHost.AllGameObjects())
-                {
-                    if (go.transform.parent != null || go.name != rootName || !go.activeInHierarchy) continue;
-                    if (slash < 0) return go;
-                    Transform t = go.transform.Find(path.Substring(slash + 1));
-                    if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
-                }
-                return null;
-            }
             foreach (GameObject go in EngineHost.AllGameObjects())
                 if (go.name == name && go.activeInHierarchy) return go;
             return null;
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
         public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (GameObject go in EngineHost.AllGameObjects())
                 if (go.tag == tag && go.activeInHierarchy) return go;
             return null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var list = new List<GameObject>();
-            foreach (GameObject go in EngineHost.AllGameObjects())
-                if (go.tag == tag && go.activeInHierarchy) list.Add(go);
-            return list.ToArray();
         }
     }
 

@@ -13,7 +13,6 @@ namespace UnityEngine
         [NonSerialized] string m_Name = "";
 
         public virtual string name { get => m_Name; set => m_Name = value; }
-        public HideFlags hideFlags { get; set; }
         public int GetInstanceID() => m_InstanceID;
 
         // Alive as Unity sees it: not yet destroyed (a pending Destroy takes effect at the end of the frame).
@@ -88,10 +87,6 @@ namespace UnityEngine
             for (int i = 0; i < result.Length; i++) result[i] = (T)found[i];
             return result;
         }
-        public static T FindAnyObjectByType<T>() where T : Object => FindObjectOfType<T>();
-        public static T FindFirstObjectByType<T>() where T : Object => FindObjectOfType<T>();
     }
 
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 }

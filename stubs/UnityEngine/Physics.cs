@@ -18,13 +18,9 @@ namespace UnityEngine
         public void SetMinMax(Vector3 min, Vector3 max) { extents = (max - min) * 0.5f; center = min + extents; }
         public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
         public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-        public void Expand(float amount) => extents += new Vector3(amount, amount, amount) * 0.5f;
         public bool Contains(Vector3 p) =>
             p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
-        public bool Intersects(Bounds b) =>
-            min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z;
         public Vector3 ClosestPoint(Vector3 p) => Vector3.Max(min, Vector3.Min(max, p));
-        public float SqrDistance(Vector3 p) => (ClosestPoint(p) - p).sqrMagnitude;
         public override string ToString() => "Center: " + center + ", Extents: " + extents;
 
         // World bounds of a local box under a transform (the box's eight corners, axis-aligned).
@@ -43,15 +39,11 @@ namespace UnityEngine
         bool m_Enabled = true;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public bool isTrigger { get; set; }
-        public PhysicMaterial material { get; set; }
-        public PhysicMaterial sharedMaterial { get; set; }
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>(true);
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
         public Vector3 ClosestPoint(Vector3 position) => bounds.ClosestPoint(position);
         internal override bool IsEnabledForMessages => m_Enabled;
     }
-
-    public class PhysicMaterial : Object { }
 
     public class BoxCollider : Collider
     {
@@ -92,11 +84,6 @@ namespace UnityEngine
         }
     }
 
-    public class MeshCollider : Collider
-    {
-        public bool convex { get; set; }
-    }
-
     public struct WheelHit
     {
         public Collider collider;
@@ -105,8 +92,6 @@ namespace UnityEngine
         public Vector3 forwardDir;
         public Vector3 sidewaysDir;
         public float force;
-        public float forwardSlip;
-        public float sidewaysSlip;
     }
 
     // The ground is the plane y = 0: a wheel touches it when the plane lies within radius +
@@ -121,8 +106,6 @@ namespace UnityEngine
         public float brakeTorque { get; set; }
         public float steerAngle { get; set; }
         public float rpm { get; set; }
-        public float wheelDampingRate { get; set; } = 0.25f;
-        public float forceAppPointDistance { get; set; }
 
         public bool isGrounded => GetGroundHit(out _);
 
@@ -161,13 +144,8 @@ namespace UnityEngine
         public bool useGravity { get; set; } = true;
         public Vector3 centerOfMass { get; set; }
         public Vector3 worldCenterOfMass => transform.TransformPoint(centerOfMass);
-        public float maxAngularVelocity { get; set; } = 7f;
-        public bool detectCollisions { get; set; } = true;
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-        public bool IsSleeping() => false;
-        public void Sleep() { }
-        public void WakeUp() { }
         public void MovePosition(Vector3 position) => transform.position = position;
         public void MoveRotation(Quaternion rot) => transform.rotation = rot;
 
@@ -183,23 +161,10 @@ namespace UnityEngine
                 case ForceMode.VelocityChange: velocity += force; break;
             }
         }
-        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
-        public void AddRelativeForce(Vector3 force, ForceMode mode = ForceMode.Force) => AddForce(transform.TransformDirection(force), mode);
         // The linear part only; the torque of an off-centre force is not simulated.
         public void AddForceAtPosition(Vector3 force, Vector3 position) => AddForce(force, ForceMode.Force);
         public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) => AddForce(force, mode);
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { }
-        public void AddRelativeTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { }
-        public Vector3 GetPointVelocity(Vector3 worldPoint) => velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass);
-    }
-
-    public struct ContactPoint
-    {
-        public Vector3 point;
-        public Vector3 normal;
-        public Collider thisCollider;
-        public Collider otherCollider;
-        public float separation;
     }
 
     // What the physics engine would pass to OnCollisionEnter; the host builds it.
@@ -213,10 +178,6 @@ namespace UnityEngine
         }
         public Collider collider { get; set; }
         public Vector3 relativeVelocity { get; set; }
-        public Vector3 impulse { get; set; }
-        public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
-        public int contactCount => contacts.Length;
-        public ContactPoint GetContact(int index) => contacts[index];
         public GameObject gameObject => collider != null ? collider.gameObject : null;
         public Transform transform => collider != null ? collider.transform : null;
         public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;

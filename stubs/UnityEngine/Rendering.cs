@@ -12,7 +12,6 @@ namespace UnityEngine
             if (!s_Shaders.TryGetValue(name, out Shader s)) s_Shaders[name] = s = new Shader { name = name };
             return s;
         }
-        public static int PropertyToID(string name) => Animator.StringToHash(name);
     }
 
     public class Texture : Object
@@ -31,11 +30,9 @@ namespace UnityEngine
     {
         Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-        Dictionary<string, Vector4> m_Vectors = new Dictionary<string, Vector4>();
         Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
         Dictionary<string, Vector2> m_Offsets = new Dictionary<string, Vector2>();
         Dictionary<string, Vector2> m_Scales = new Dictionary<string, Vector2>();
-        HashSet<string> m_Keywords = new HashSet<string>();
 
         public Material(Shader shader) { this.shader = shader; name = ""; }
         internal static Material CreateDefault() => new Material(Shader.Find("Standard")) { name = "Default-Material" };
@@ -46,11 +43,9 @@ namespace UnityEngine
             renderQueue = source.renderQueue;
             m_Floats = new Dictionary<string, float>(source.m_Floats);
             m_Colors = new Dictionary<string, Color>(source.m_Colors);
-            m_Vectors = new Dictionary<string, Vector4>(source.m_Vectors);
             m_Textures = new Dictionary<string, Texture>(source.m_Textures);
             m_Offsets = new Dictionary<string, Vector2>(source.m_Offsets);
             m_Scales = new Dictionary<string, Vector2>(source.m_Scales);
-            m_Keywords = new HashSet<string>(source.m_Keywords);
         }
 
         public Shader shader { get; set; }
@@ -61,7 +56,7 @@ namespace UnityEngine
         public Vector2 mainTextureScale { get => GetTextureScale("_MainTex"); set => SetTextureScale("_MainTex", value); }
 
         public bool HasProperty(string name) =>
-            m_Floats.ContainsKey(name) || m_Colors.ContainsKey(name) || m_Vectors.ContainsKey(name) || m_Textures.ContainsKey(name);
+            m_Floats.ContainsKey(name) || m_Colors.ContainsKey(name) || m_Textures.ContainsKey(name);
         public void SetFloat(string name, float value) => m_Floats[name] = value;
         public float GetFloat(string name) => m_Floats.TryGetValue(name, out float v) ? v : 0f;
         public void SetInt(string name, int value) => m_Floats[name] = value;
@@ -69,37 +64,12 @@ namespace UnityEngine
         public void SetColor(string name, Color value) => m_Colors[name] = value;
         // Unset, "_Color" answers white (the usual shader default), other colours clear.
         public Color GetColor(string name) => m_Colors.TryGetValue(name, out Color v) ? v : name == "_Color" ? Color.white : new Color(0f, 0f, 0f, 0f);
-        public void SetVector(string name, Vector4 value) => m_Vectors[name] = value;
-        public Vector4 GetVector(string name) => m_Vectors.TryGetValue(name, out Vector4 v) ? v : default;
         public void SetTexture(string name, Texture value) => m_Textures[name] = value;
         public Texture GetTexture(string name) => m_Textures.TryGetValue(name, out Texture v) ? v : null;
         public void SetTextureOffset(string name, Vector2 value) { m_Offsets[name] = value; if (!m_Textures.ContainsKey(name)) m_Textures[name] = null; }
         public Vector2 GetTextureOffset(string name) => m_Offsets.TryGetValue(name, out Vector2 v) ? v : Vector2.zero;
         public void SetTextureScale(string name, Vector2 value) { m_Scales[name] = value; if (!m_Textures.ContainsKey(name)) m_Textures[name] = null; }
         public Vector2 GetTextureScale(string name) => m_Scales.TryGetValue(name, out Vector2 v) ? v : Vector2.one;
-        public void EnableKeyword(string keyword) => m_Keywords.Add(keyword);
-        public void DisableKeyword(string keyword) => m_Keywords.Remove(keyword);
-        public bool IsKeywordEnabled(string keyword) => m_Keywords.Contains(keyword);
-        public void CopyPropertiesFromMaterial(Material mat)
-        {
-            m_Floats = new Dictionary<string, float>(mat.m_Floats);
-            m_Colors = new Dictionary<string, Color>(mat.m_Colors);
-            m_Vectors = new Dictionary<string, Vector4>(mat.m_Vectors);
-            m_Textures = new Dictionary<string, Texture>(mat.m_Textures);
-            m_Offsets = new Dictionary<string, Vector2>(mat.m_Offsets);
-            m_Scales = new Dictionary<string, Vector2>(mat.m_Scales);
-        }
-    }
-
-    [Serializable]
-    public struct Vector4
-    {
-        public float x, y, z, w;
-        public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-        public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0f);
-        public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
-        public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
-        public override string ToString() => string.Format(System.Globalization.CultureInfo.InvariantCulture, "({0:F2}, {1:F2}, {2:F2}, {3:F2})", x, y, z, w);
     }
 
     // material is the renderer's own copy, made from sharedMaterial on first use; sharedMaterial is the shared one.
@@ -112,8 +82,6 @@ namespace UnityEngine
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         // What the camera would report; the host sets it.
         public bool isVisible { get; set; }
-        public int sortingOrder { get; set; }
-        public bool receiveShadows { get; set; } = true;
         public Bounds bounds => new Bounds(transform.position, Vector3.zero);
         internal override bool IsEnabledForMessages => m_Enabled;
 
@@ -161,14 +129,6 @@ namespace UnityEngine
 
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
-    public class LineRenderer : Renderer { }
-
-    public class Mesh : Object { }
-    public class MeshFilter : Component
-    {
-        public Mesh mesh { get; set; }
-        public Mesh sharedMesh { get => mesh; set => mesh = value; }
-    }
 
     public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
@@ -184,13 +144,6 @@ namespace UnityEngine
         public int cullingMask { get; set; } = -1;
         public Color backgroundColor { get; set; } = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
         public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public Texture targetTexture { get; set; }
-        public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; }
-        public bool useOcclusionCulling { get; set; } = true;
-        public int pixelWidth => 1920;
-        public int pixelHeight => 1080;
 
         // Draws nothing here.
         public void Render() { }
@@ -218,41 +171,16 @@ namespace UnityEngine
                 return list.ToArray();
             }
         }
-        public Vector3 WorldToViewportPoint(Vector3 position)
-        {
-            Vector3 p = transform.InverseTransformPoint(position);
-            if (orthographic) return new Vector3(p.x / (2f * orthographicSize * aspect) + 0.5f, p.y / (2f * orthographicSize) + 0.5f, p.z);
-            float h = (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * p.z;
-            if (Math.Abs(h) < 1e-6f) return new Vector3(0.5f, 0.5f, p.z);
-            return new Vector3(p.x / (2f * h * aspect) + 0.5f, p.y / (2f * h) + 0.5f, p.z);
-        }
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Vector3 v = WorldToViewportPoint(position);
-            return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
-        }
-    }
-
-    [Serializable]
-    public struct Rect
-    {
-        public float x, y, width, height;
-        public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-        public bool Contains(Vector2 p) => p.x >= x && p.x < x + width && p.y >= y && p.y < y + height;
     }
 
     public enum LightType { Spot = 0, Directional = 1, Point = 2, Area = 3 }
-    public enum LightShadows { None = 0, Hard = 1, Soft = 2 }
 
     public class Light : Behaviour
     {
         public LightType type { get; set; } = LightType.Point;
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1f;
-        public float range { get; set; } = 10f;
-        public float spotAngle { get; set; } = 30f;
         public float shadowStrength { get; set; } = 1f;
-        public LightShadows shadows { get; set; }
     }
 
     public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
@@ -266,11 +194,6 @@ namespace UnityEngine
         public static float ambientIntensity { get; set; }
         public static AmbientMode ambientMode { get; set; }
         public static Material skybox { get; set; }
-        public static bool fog { get; set; }
-        public static Color fogColor { get; set; }
-        public static float fogDensity { get; set; }
-        public static float fogStartDistance { get; set; }
-        public static float fogEndDistance { get; set; }
 
         // Unity's defaults for a new scene.
         internal static void Reset()
@@ -281,11 +204,6 @@ namespace UnityEngine
             ambientIntensity = 1f;
             ambientMode = AmbientMode.Skybox;
             skybox = null;
-            fog = false;
-            fogColor = new Color(0.5f, 0.5f, 0.5f, 1f);
-            fogDensity = 0.01f;
-            fogStartDistance = 0f;
-            fogEndDistance = 300f;
         }
         static RenderSettings() { Reset(); }
     }
@@ -294,7 +212,6 @@ namespace UnityEngine
     {
         // Batching changes nothing a script reads.
         public static void Combine(GameObject staticBatchRoot) { }
-        public static void Combine(GameObject[] gos, GameObject staticBatchRoot) { }
     }
 
     public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
@@ -307,11 +224,8 @@ namespace UnityEngine
         int m_Emitted;
 
         public bool isPlaying => m_Playing;
-        public bool isPaused => m_Paused;
         public bool isStopped => !m_Playing && !m_Paused;
-        public bool isEmitting => m_Playing;
         public int particleCount => m_Emitted;
-        public float time { get; set; }
 
         public void Play() => Play(true);
         public void Play(bool withChildren) { m_Playing = true; m_Paused = false; if (withChildren) ForChildren(p => p.Play(false)); }
@@ -322,10 +236,7 @@ namespace UnityEngine
             if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) m_Emitted = 0;
             if (withChildren) ForChildren(p => p.Stop(false, stopBehavior));
         }
-        public void Pause(bool withChildren = true) { if (m_Playing) { m_Playing = false; m_Paused = true; } if (withChildren) ForChildren(p => p.Pause(false)); }
         public void Clear(bool withChildren = true) { m_Emitted = 0; if (withChildren) ForChildren(p => p.Clear(false)); }
-        public void Emit(int count) => m_Emitted += count;
-        public bool IsAlive(bool withChildren = true) => m_Playing || m_Emitted > 0;
 
         void ForChildren(Action<ParticleSystem> action)
         {

@@ -18,15 +18,12 @@ namespace UnityEngine
         public static float unscaledTime => (float)s_UnscaledTime;
         public static float deltaTime => s_InFixedStep ? fixedDeltaTime : s_DeltaTime;
         public static float unscaledDeltaTime { get; private set; }
-        public static float smoothDeltaTime => s_DeltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedTime => time;
-        public static float timeSinceLevelLoad => time;
         public static float realtimeSinceStartup => (float)s_RealTime;
         public static double realtimeSinceStartupAsDouble => s_RealTime;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
 
         internal static void Advance(float dt)
         {
@@ -65,30 +62,6 @@ namespace UnityEngine
         // The maximum is excluded; min is returned when max <= min, as in Unity.
         public static int Range(int minInclusive, int maxExclusive) =>
             maxExclusive <= minInclusive ? minInclusive : s_Random.Next(minInclusive, maxExclusive);
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                while (true)
-                {
-                    var v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-                    if (v.sqrMagnitude <= 1f) return v;
-                }
-            }
-        }
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                while (true)
-                {
-                    var v = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-                    if (v.sqrMagnitude <= 1f) return v;
-                }
-            }
-        }
-        public static Vector3 onUnitSphere => insideUnitSphere.normalized;
-        public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
     }
 
     public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
@@ -109,9 +82,6 @@ namespace UnityEngine
         public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception, context);
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
         public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message, null); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f) { }
-        public static bool isDebugBuild => true;
 
         static void Write(LogType type, object message, Object context)
         {
@@ -149,8 +119,6 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-
     public static class Application
     {
         // A folder beside the program, created on first use.
@@ -164,15 +132,8 @@ namespace UnityEngine
             }
         }
         public static string dataPath => AppContext.BaseDirectory;
-        public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
-        public static string temporaryCachePath => Path.GetTempPath();
         public static bool isPlaying => true;
         public static bool isEditor => false;
-        public static bool isMobilePlatform => false;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static string version => "1.0";
-        public static int targetFrameRate { get; set; } = -1;
         public static void Quit() { }
-        public static void OpenURL(string url) { }
     }
 }

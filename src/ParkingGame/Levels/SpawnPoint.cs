@@ -1,11 +1,13 @@
 using System;
 
-namespace ParkingGame.Levels {
+namespace ParkingGame.Levels
+{
     /// <summary>
     /// Where a traffic car starts: the index of a point in its route's first group.
     /// </summary>
     [Serializable]
-    public class SpawnPoint {
+    public class SpawnPoint
+    {
         public int PointId;
     }
 }

@@ -1,12 +1,14 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace ParkingGame.Traffic_v2 {
+namespace ParkingGame.Traffic_v2
+{
     /// <summary>
     /// Drives a traffic car along its route wrapper's points: at a group's end it asks for green
     /// and waits while refused; at the road's end it tells the wrapper.
     /// </summary>
-    public class TrafficCarBehaviour : MonoBehaviour {
+    public class TrafficCarBehaviour : MonoBehaviour
+    {
         public float speed = 8f;
 
         public bool OnCrossroad { get; set; }
@@ -37,11 +39,12 @@ namespace ParkingGame.Traffic_v2 {
         /// <summary>
         /// Puts the car on its wrapper's current point; it drives from there once Triggered.
         /// </summary>
-        public void PlaceOnRoute (bool waitForTrigger) {
-            _route = GetComponent<RouteWrapperBase> ();
-            TrafficPointData start = _route.GetCurrentPoint ();
-            transform.SetPositionAndRotation (start.cachedGlobalPosition, Quaternion.Euler (start.cachedGlobalRotation));
-            SetTarget (start);
+        public void PlaceOnRoute(bool waitForTrigger)
+        {
+            _route = GetComponent<RouteWrapperBase>();
+            TrafficPointData start = _route.GetCurrentPoint();
+            transform.SetPositionAndRotation(start.cachedGlobalPosition, Quaternion.Euler(start.cachedGlobalRotation));
+            SetTarget(start);
             Triggered = !waitForTrigger;
             CheckForSign = true;
             Sign = false;
@@ -50,57 +53,74 @@ namespace ParkingGame.Traffic_v2 {
         /// <summary>
         /// Picks the connection through the route wrapper and the turn it makes at a crossing.
         /// </summary>
-        public void GetCrossRoadDirection (List<GroupConnection> list) {
-            int index = _route.GetNextCrossroadDirection (list);
-            TrafficLineGroup group = _route.currentGroupObject.GetComponent<TrafficLineGroup> ();
-            CarTurnDirection = index >= 0 && group.crossing != null ? _route.GetCrossroadDirection (list [index].group.incomingSide) : Direction.None;
+        public void GetCrossRoadDirection(List<GroupConnection> list)
+        {
+            int index = _route.GetNextCrossroadDirection(list);
+            TrafficLineGroup group = _route.currentGroupObject.GetComponent<TrafficLineGroup>();
+            CarTurnDirection = index >= 0 && group.crossing != null ? _route.GetCrossroadDirection(list[index].group.incomingSide) : Direction.None;
         }
 
-        private void Update () {
-            if (_target == null || !Triggered) {
+        private void Update()
+        {
+            if (_target == null || !Triggered)
+            {
                 return;
             }
-            if (Sign) {
+            if (Sign)
+            {
                 SignTime += Time.deltaTime;
             }
             Vector3 goal = _target.cachedGlobalPosition;
             Vector3 oldPosition = transform.position;
             bool reached;
-            if (_target.hasCurve) {
+            if (_target.hasCurve)
+            {
                 // Quadratic Bezier from where the car left, bending around the curve point.
-                float length = Vector3.Distance (_from, _target.curvePoint) + Vector3.Distance (_target.curvePoint, goal);
-                _curveProgress = Mathf.Min (1f, _curveProgress + speed * Time.deltaTime / Mathf.Max (length, 0.01f));
+                float length = Vector3.Distance(_from, _target.curvePoint) + Vector3.Distance(_target.curvePoint, goal);
+                _curveProgress = Mathf.Min(1f, _curveProgress + speed * Time.deltaTime / Mathf.Max(length, 0.01f));
                 float t = _curveProgress;
                 transform.position = (1 - t) * (1 - t) * _from + 2 * (1 - t) * t * _target.curvePoint + t * t * goal;
                 reached = t >= 1f;
-            } else {
-                transform.position = Vector3.MoveTowards (oldPosition, goal, speed * Time.deltaTime);
+            }
+            else
+            {
+                transform.position = Vector3.MoveTowards(oldPosition, goal, speed * Time.deltaTime);
                 reached = transform.position == goal;
             }
             Vector3 moved = transform.position - oldPosition;
-            if (moved.sqrMagnitude > 0.000001f) {
-                transform.rotation = Quaternion.LookRotation (moved);
+            if (moved.sqrMagnitude > 0.000001f)
+            {
+                transform.rotation = Quaternion.LookRotation(moved);
             }
-            if (reached) {
-                ReachedTarget ();
+            if (reached)
+            {
+                ReachedTarget();
             }
         }
 
-        private void ReachedTarget () {
-            if (_target.newGroup && _target.crossing != null) {
-                _route.RemoveFromCrossroad (_target.crossing);
+        private void ReachedTarget()
+        {
+            if (_target.newGroup && _target.crossing != null)
+            {
+                _route.RemoveFromCrossroad(_target.crossing);
             }
-            if (_route.HasNextPoint ()) {
-                SetTarget (_route.GetNextPoint ());
-            } else if (!_route.HasNextGroup ()) {
-                _route.NoticeRoadEnd ();
-            } else if (_route.HasGreenLight ()) {
+            if (_route.HasNextPoint())
+            {
+                SetTarget(_route.GetNextPoint());
+            }
+            else if (!_route.HasNextGroup())
+            {
+                _route.NoticeRoadEnd();
+            }
+            else if (_route.HasGreenLight())
+            {
                 Sign = false;
-                SetTarget (_route.GetNextPoint ());
+                SetTarget(_route.GetNextPoint());
             }
         }
 
-        private void SetTarget (TrafficPointData point) {
+        private void SetTarget(TrafficPointData point)
+        {
             _target = point;
             _from = transform.position;
             _curveProgress = 0f;

@@ -1,14 +1,17 @@
-namespace ParkingGame.Traffic_v2 {
+namespace ParkingGame.Traffic_v2
+{
     /// <summary>
     /// How a car gets from a group's end to the next group: straight to its first point, or
     /// along the connection's curve.
     /// </summary>
-    public enum TransitionPointType {
+    public enum TransitionPointType
+    {
         TransitionPoint,
         Curve
     }
 
-    public enum PointType {
+    public enum PointType
+    {
         Road,
         Pavement,
         PavementConnector
@@ -17,14 +20,16 @@ namespace ParkingGame.Traffic_v2 {
     /// <summary>
     /// Crossroad sides, numbered so that +1 is the right turn and +2 straight on.
     /// </summary>
-    public enum CrossroadSide {
+    public enum CrossroadSide
+    {
         North,
         West,
         South,
         East
     }
 
-    public enum Direction {
+    public enum Direction
+    {
         None,
         Straight,
         Right,
@@ -35,13 +40,15 @@ namespace ParkingGame.Traffic_v2 {
     /// How pedestrians cross a crossing: Hiden and Simple let them over at once, Lights only on
     /// green.
     /// </summary>
-    public enum PavementConnectionType {
+    public enum PavementConnectionType
+    {
         Hiden,
         Simple,
         Lights
     }
 
-    public enum TrafficLightsState {
+    public enum TrafficLightsState
+    {
         Green,
         Yellow,
         Red

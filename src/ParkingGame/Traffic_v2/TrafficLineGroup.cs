@@ -1,14 +1,16 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace ParkingGame.Traffic_v2 {
+namespace ParkingGame.Traffic_v2
+{
     /// <summary>
     /// A line of points walked by cars or pedestrians, with the groups it leads to.
     /// </summary>
-    public class TrafficLineGroup : MonoBehaviour {
-        public List<TrafficPointData> points = new List<TrafficPointData> ();
+    public class TrafficLineGroup : MonoBehaviour
+    {
+        public List<TrafficPointData> points = new List<TrafficPointData>();
 
-        public List<GroupConnection> NextGroups = new List<GroupConnection> ();
+        public List<GroupConnection> NextGroups = new List<GroupConnection>();
 
         /// <summary>
         /// The crossing whose stop line ends this group, if any.

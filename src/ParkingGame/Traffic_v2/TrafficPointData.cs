@@ -1,13 +1,15 @@
 using System;
 using UnityEngine;
 
-namespace ParkingGame.Traffic_v2 {
+namespace ParkingGame.Traffic_v2
+{
     /// <summary>
     /// One point of a traffic line group. position and rotation are local to the group;
     /// TrafficRouteContainer.CacheRoutes fills the cached fields.
     /// </summary>
     [Serializable]
-    public class TrafficPointData {
+    public class TrafficPointData
+    {
         public Vector3 position;
         public Vector3 rotation;
 
@@ -31,13 +33,15 @@ namespace ParkingGame.Traffic_v2 {
         public bool newGroup;
         public TrafficCrossing crossing;
 
-        public TrafficPointData () {
+        public TrafficPointData()
+        {
         }
 
         /// <summary>
         /// A point reached along a curve bending around the global curvePoint.
         /// </summary>
-        public TrafficPointData (Vector3 position, Vector3 rotation, Vector3 curvePoint) {
+        public TrafficPointData(Vector3 position, Vector3 rotation, Vector3 curvePoint)
+        {
             this.position = position;
             this.rotation = rotation;
             this.curvePoint = curvePoint;

@@ -1,0 +1,210 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ParkingGame.Gameplay;
+using ParkingGame.Performance;
+using ParkingGame.Traffic_v2;
+using ParkingGame.Traffic_v2.Pool;
+using UnityEngine;
+using UnityEngine.AI;
+using Xunit;
+
+public class PedestrianTests : SceneTest, IDisposable
+{
+    private GameManager game;
+    private TrafficRouteContainer routes;
+
+    public void Dispose()
+    {
+        Assert.Empty(EngineHost.Exceptions);
+    }
+
+    /// <summary>
+    /// A level's pedestrian scene: game manager, recorder, device class, the player's car at the
+    /// origin and a PedestrianManager pooling a pedestrian prefab that walks at 5.
+    /// </summary>
+    private PedestrianManager Manager(int defaultPool, DevicePerformanceClass device = DevicePerformanceClass.Medium, params PedestrianPoolSize[] pool)
+    {
+        game = NewGameManager();
+        new GameObject("Recorder").AddComponent<GameStateRecorder>();
+        new GameObject("Device").AddComponent<DevicePerformance>().SetPerformanceClass(device);
+        new GameObject("Car").AddComponent<Car>();
+        routes = new GameObject("Routes").AddComponent<TrafficRouteContainer>();
+        GameObject prefab = new GameObject("Pedestrian");
+        prefab.AddComponent<Animator>();
+        prefab.AddComponent<CapsuleCollider>();
+        prefab.AddComponent<MeshRenderer>();
+        prefab.AddComponent<NavMeshAgent>();
+        PedestrianBehaviour pedestrian = prefab.AddComponent<PedestrianBehaviour>();
+        pedestrian.minMoveSpeed = pedestrian.maxMoveSpeed = 5f;
+
+        GameObject managerObject = new GameObject("Pedestrians");
+        managerObject.SetActive(false);
+        PedestrianManager manager = managerObject.AddComponent<PedestrianManager>();
+        manager.pedestrianData.Add(new PedestrianPoolData { pedestrianPrefab = prefab, defaultPedestrianPool = defaultPool, pedestrianPool = pool.ToList() });
+        managerObject.SetActive(true);
+        return manager;
+    }
+
+    /// <summary>A group of the route container, its points at the given x, z.</summary>
+    private TrafficLineGroup Group(PointType type, float z, params float[] xs)
+    {
+        TrafficLineGroup group = new GameObject("Group").AddComponent<TrafficLineGroup>();
+        group.transform.SetParent(routes.transform);
+        group.pointType = type;
+        foreach (float x in xs)
+        {
+            group.points.Add(new TrafficPointData { position = new Vector3(x, 0, z) });
+        }
+        return group;
+    }
+
+    private static void Connect(TrafficLineGroup from, TrafficLineGroup to)
+    {
+        from.NextGroups.Add(new GroupConnection { group = to });
+    }
+
+    private static void SetVisible(PedestrianBehaviour pedestrian, bool visible)
+    {
+        pedestrian.GetComponent<Renderer>().isVisible = visible;
+    }
+
+    [Fact]
+    public void PedestriansSpawnOnPavementNearTheVehicleAndGoBackToThePoolOutOfSight()
+    {
+        PedestrianManager manager = Manager(5);
+        Group(PointType.Pavement, 0, 0, 10, 20, 30, 40);
+        Group(PointType.Road, 5, 0, 10, 20, 30, 40);
+        Group(PointType.Pavement, 0, 500, 510, 520, 530);
+        game.LoadLevel();
+
+        // The pavement's inner points near the car; nothing on the road or far away.
+        Assert.Equal(new[] { 10f, 20f, 30f }, manager.ActivePedestrians.Select(p => p.PedestrianPosition.x).OrderBy(x => x));
+        Assert.Equal(2, manager.GetComponentsInChildren<PedestrianBehaviour>(true).Count(p => !p.gameObject.activeSelf));
+
+        PedestrianBehaviour crashed = manager.ActivePedestrians[0];
+        crashed.gameObject.SendMessage("OnCollisionEnter", new Collision());
+        SetVisible(crashed, true);
+        Frames(50, 0.1f);
+        SetVisible(crashed, false);
+        Frames(25, 0.1f); // 2.5 s out of sight
+        Assert.Contains(crashed, manager.ActivePedestrians);
+        Frames(10, 0.1f);
+        Assert.DoesNotContain(crashed, manager.ActivePedestrians);
+        Assert.False(crashed.gameObject.activeSelf);
+        Assert.Equal(2, manager.ActivePedestrians.Count);
+
+        game.FinishGame();
+        Assert.Empty(manager.ActivePedestrians);
+        Assert.All(manager.GetComponentsInChildren<PedestrianBehaviour>(true), p => Assert.False(p.gameObject.activeSelf));
+    }
+
+    /// <summary>
+    /// A pavement line to a lit crossing (red for its West side for the first 12 s) leading on to
+    /// two connector lines, the pedestrian spawned at x = 10 and in sight.
+    /// </summary>
+    private PedestrianBehaviour WalkToCrossing(out TrafficLineGroup crossingGroup, out TrafficLineGroup after, out TrafficLineGroup other)
+    {
+        PedestrianManager manager = Manager(1);
+        TrafficLineGroup start = Group(PointType.Pavement, 0, 0, 10, 20);
+        crossingGroup = Group(PointType.PavementConnector, 0, 30, 35);
+        crossingGroup.crossing = new GameObject("Crossing").AddComponent<TrafficCrossing>();
+        crossingGroup.crossing.pavementConnectionType = PavementConnectionType.Lights;
+        crossingGroup.incomingSide = CrossroadSide.West;
+        after = Group(PointType.PavementConnector, 0, 40, 50);
+        other = Group(PointType.PavementConnector, 0, 40, 50);
+        Connect(start, crossingGroup);
+        Connect(crossingGroup, after);
+        Connect(crossingGroup, other);
+        game.LoadLevel();
+        PedestrianBehaviour pedestrian = manager.ActivePedestrians[0];
+        SetVisible(pedestrian, true);
+        return pedestrian;
+    }
+
+    [Fact]
+    public void PedestrianWalksItsPointsCrossesOnGreenAndStopsAdvancingWhenCrashed()
+    {
+        PedestrianBehaviour pedestrian = WalkToCrossing(out TrafficLineGroup crossingGroup, out TrafficLineGroup after, out _);
+        Assert.Equal(10f, pedestrian.PedestrianPosition.x);
+
+        Frames(100, 0.1f); // t = 10: waits at the crossing's last point, light red
+        Assert.Same(crossingGroup, pedestrian.CurrentGroup);
+        Assert.InRange(pedestrian.PedestrianPosition.x, 34.2f, 35.8f);
+        Frames(25, 0.1f); // green since 12
+        Assert.Same(after, pedestrian.CurrentGroup);
+        Assert.True(pedestrian.Agent.velocity.magnitude > 4f);
+
+        pedestrian.gameObject.SendMessage("OnCollisionEnter", new Collision());
+        TrafficPointData target = pedestrian.NextPoint;
+        Frames(40, 0.1f);
+        // It only reaches its last target: no further point, and no hand-back at the line's end.
+        Assert.True(pedestrian.Crashed);
+        Assert.Same(target, pedestrian.NextPoint);
+        Assert.True((pedestrian.transform.position - target.cachedGlobalPosition).magnitude < 1.1f);
+        Assert.True(pedestrian.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ResumingAfterTheFearStateWalksOnTowardTheNextPoint()
+    {
+        PedestrianBehaviour pedestrian = WalkToCrossing(out _, out _, out _);
+        game.Vehicle.transform.SetPositionAndRotation(new Vector3(0, 0, 0), Quaternion.Euler(0, 90, 0)); // looks along +x
+        game.Vehicle.Velocity = 10f;
+        Frames(5, 0.1f);
+
+        pedestrian.gameObject.SendMessage("OnTriggerEnter", VehicleCollider());
+        Assert.True(pedestrian.Agent.isStopped);
+        Assert.True(pedestrian.Controller.GetBool("Fear"));
+        Assert.Equal(-1f, pedestrian.Controller.GetFloat("DangerRelativeY"), 2); // the car is behind
+        float stoppedAt = pedestrian.transform.position.x;
+        Frames(5, 0.1f);
+        Assert.Equal(stoppedAt, pedestrian.transform.position.x);
+
+        ScriptableObject.CreateInstance<ResumeNavmeshAgent>().OnStateExit(pedestrian.Controller, default, 0);
+        Assert.False(pedestrian.Agent.isStopped);
+        Assert.InRange((pedestrian.Agent.destination - pedestrian.NextPoint.cachedGlobalPosition).magnitude, 0f, 1.1f);
+        Frames(5, 0.1f);
+        Assert.True(pedestrian.transform.position.x > stoppedAt + 2.4f);
+    }
+
+    [Theory]
+    [InlineData(DevicePerformanceClass.High, 6)] // exact entry
+    [InlineData(DevicePerformanceClass.Medium, 2)] // best lower entry
+    [InlineData(DevicePerformanceClass.VeryLow, 1)] // none: the default
+    public void PoolSizeFollowsTheDeviceClass(DevicePerformanceClass device, int expected)
+    {
+        PedestrianManager manager = Manager(1, device,
+            new PedestrianPoolSize { devicePerformance = DevicePerformanceClass.Low, pedestrianPoolSize = 2 },
+            new PedestrianPoolSize { devicePerformance = DevicePerformanceClass.High, pedestrianPoolSize = 6 });
+        Assert.Equal(expected, manager.transform.childCount);
+    }
+
+    [Fact]
+    public void NoSpawnNextToAnotherPedestrianNorPastMaxPedestriansOnGroup()
+    {
+        PedestrianManager manager = Manager(20);
+        TrafficLineGroup dense = Group(PointType.Pavement, 0, 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10);
+        TrafficLineGroup sparse = Group(PointType.Pavement, 20, 0, 10, 20, 30, 40, 50, 60, 70);
+        game.LoadLevel();
+
+        List<Vector3> positions = manager.ActivePedestrians.Select(p => p.PedestrianPosition).ToList();
+        Assert.Equal(manager.maxPedestriansOnGroup, sparse.ObjectsOnGroup);
+        Assert.InRange(dense.ObjectsOnGroup, 1, 2);
+        Assert.Equal(manager.maxPedestriansOnGroup + dense.ObjectsOnGroup, positions.Count);
+        Assert.All(positions, p => Assert.Equal(1, positions.Count(q => (q - p).magnitude < manager.spawnDistanceToOthePedestrians)));
+    }
+
+    [Fact]
+    public void RefusedCrossingKeepsTheChosenGroup()
+    {
+        PedestrianBehaviour pedestrian = WalkToCrossing(out TrafficLineGroup crossingGroup, out _, out TrafficLineGroup other);
+        Frames(60, 0.1f); // refused at the red light, after choosing connection 0
+        pedestrian.NextGroup = 1;
+        Frames(40, 0.1f);
+        Assert.Same(crossingGroup, pedestrian.CurrentGroup);
+        Assert.Equal(1, pedestrian.NextGroup);
+        Frames(25, 0.1f);
+        Assert.Same(other, pedestrian.CurrentGroup);
+    }
+}
