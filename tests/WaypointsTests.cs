@@ -45,6 +45,36 @@ public class WaypointsTests : SceneTest
         return trailer;
     }
 
+    [Fact]
+    public void TrailerTakesBikesOnFreePointsInOrderAndADetachFreesOne()
+    {
+        BicycleTrailer trailer = Trailer(2);
+        trailer.attachingPoints[1].localScale = new Vector3(2, 2, 2);
+        Transform first = new GameObject("First").transform;
+        Transform second = new GameObject("Second").transform;
+        second.position = new Vector3(5, 0, 5);
+        Transform third = new GameObject("Third").transform;
+
+        trailer.AttachBicycle(first);
+        trailer.AttachBicycle(second);
+        trailer.AttachBicycle(third);
+        Assert.Same(trailer.attachingPoints[0], first.parent);
+        Assert.Same(trailer.attachingPoints[1], second.parent);
+        Assert.Equal(Vector3.zero, second.localPosition);
+        Assert.Equal(new Vector3(2, 2, 2), second.lossyScale);
+        Assert.Null(third.parent);
+
+        trailer.DetachBicycle(second, null);
+        trailer.AttachBicycle(third);
+        Assert.Same(trailer.attachingPoints[1], third.parent);
+
+        BicycleTrailer empty = Trailer(0);
+        Transform bike = new GameObject("Bike").transform;
+        empty.AttachBicycle(bike);
+        Assert.Null(bike.parent);
+        Assert.Same(empty, BicycleTrailer.Instance);
+    }
+
     private static Transform Bike(Transform parent)
     {
         Transform bike = new GameObject("Bike").transform;
