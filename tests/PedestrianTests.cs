@@ -19,10 +19,7 @@ public class PedestrianTests : SceneTest, IDisposable
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    /// <summary>
-    /// A level's pedestrian scene: game manager, recorder, device class, the player's car at the
-    /// origin and a PedestrianManager pooling a pedestrian prefab that walks at 5.
-    /// </summary>
+    /// <summary>Game manager, recorder, device class, the car at the origin and a PedestrianManager pooling a pedestrian walking at 5.</summary>
     private PedestrianManager Manager(int defaultPool, DevicePerformanceClass device = DevicePerformanceClass.Medium, params PedestrianPoolSize[] pool)
     {
         game = NewGameManager();
@@ -64,11 +61,6 @@ public class PedestrianTests : SceneTest, IDisposable
         from.NextGroups.Add(new GroupConnection { group = to });
     }
 
-    private static void SetVisible(PedestrianBehaviour pedestrian, bool visible)
-    {
-        pedestrian.GetComponent<Renderer>().isVisible = visible;
-    }
-
     [Fact]
     public void PedestriansSpawnOnPavementNearTheVehicleAndGoBackToThePoolOutOfSight()
     {
@@ -84,9 +76,9 @@ public class PedestrianTests : SceneTest, IDisposable
 
         PedestrianBehaviour crashed = manager.ActivePedestrians[0];
         crashed.gameObject.SendMessage("OnCollisionEnter", new Collision());
-        SetVisible(crashed, true);
+        crashed.GetComponent<Renderer>().isVisible = true;
         Frames(50, 0.1f);
-        SetVisible(crashed, false);
+        crashed.GetComponent<Renderer>().isVisible = false;
         Frames(25, 0.1f); // 2.5 s out of sight
         Assert.Contains(crashed, manager.ActivePedestrians);
         Frames(10, 0.1f);
@@ -99,10 +91,7 @@ public class PedestrianTests : SceneTest, IDisposable
         Assert.All(manager.GetComponentsInChildren<PedestrianBehaviour>(true), p => Assert.False(p.gameObject.activeSelf));
     }
 
-    /// <summary>
-    /// A pavement line to a lit crossing (red for its West side for the first 12 s) leading on to
-    /// two connector lines, the pedestrian spawned at x = 10 and in sight.
-    /// </summary>
+    /// <summary>A pavement line to a lit crossing (West: red until 12 s) and two lines on; one pedestrian in sight at x = 10.</summary>
     private PedestrianBehaviour WalkToCrossing(out TrafficLineGroup crossingGroup, out TrafficLineGroup after, out TrafficLineGroup other)
     {
         PedestrianManager manager = Manager(1);
@@ -118,7 +107,7 @@ public class PedestrianTests : SceneTest, IDisposable
         Connect(crossingGroup, other);
         game.LoadLevel();
         PedestrianBehaviour pedestrian = manager.ActivePedestrians[0];
-        SetVisible(pedestrian, true);
+        pedestrian.GetComponent<Renderer>().isVisible = true;
         return pedestrian;
     }
 
@@ -138,7 +127,7 @@ public class PedestrianTests : SceneTest, IDisposable
         pedestrian.gameObject.SendMessage("OnCollisionEnter", new Collision());
         TrafficPointData target = pedestrian.NextPoint;
         Frames(40, 0.1f);
-        // It only reaches its last target: no further point, and no hand-back at the line's end.
+        // It stops at its target: no further point, no hand-back at the line's end.
         Assert.True(pedestrian.Crashed);
         Assert.Same(target, pedestrian.NextPoint);
         Assert.True((pedestrian.transform.position - target.cachedGlobalPosition).magnitude < 1.1f);
