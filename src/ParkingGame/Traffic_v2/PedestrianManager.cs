@@ -370,7 +370,7 @@ namespace ParkingGame.Traffic_v2
                     if (GameStateRecorder.Instance.State == GameStateRecorder.RecorderState.Rewinding || ActivePedestrians[i] == null)
                         break;
                     if ((GameManager.Instance.Vehicle != null && (ActivePedestrians[i].PedestrianPosition - GameManager.Instance.Vehicle.transform.position).sqrMagnitude >= despawnDistance * despawnDistance) || ActivePedestrians[i].Crashed)
-                        // Only one out of sight for over 3 s; InvisibleStartTime holds its last visible frame.
+                        // Only a pedestrian out of sight for over 3 s goes back; InvisibleStartTime is its last visible frame.
                         if (!ActivePedestrians[i].Visible && GameManager.Instance.ElapsedTime - ActivePedestrians[i].InvisibleStartTime > 3.0f)
                         {
                             // this line releases our iterator
