@@ -371,6 +371,7 @@ namespace UnityEngine
             RenderSettings.Reset();
             Resources.Reset();
             SceneManagement.SceneManager.Reset();
+            SystemInfo.Reset();
         }
     }
 
