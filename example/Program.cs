@@ -1,6 +1,7 @@
 // Plays the engine's part for one small level: builds the scene objects a level scene would
-// hold, loads the level through GameManager, runs frames, moves the car as the physics engine
-// would and sends its trigger messages. All game logic is the game's own scripts.
+// hold, GameManager first, saves the level file, runs frames (GameManager loads the level at the
+// first), moves the car as the physics engine would and sends its trigger messages. All game
+// logic is the game's own scripts.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,7 +61,6 @@ public static class Program
             Console.WriteLine("{0,6:F2}s  {1} {2}", gameManager.ElapsedTime, waypoint.name, visited ? "visited" : "unvisited");
         gameManager.LevelLoaded += () => Console.WriteLine("level {0} loaded", gameManager.CurrentLevelSettings.LevelName);
         gameManager.GameFinished += () => Console.WriteLine("{0,6:F2}s  level finished at {1:F1} m/s", gameManager.ElapsedTime, gameManager.Vehicle.Velocity);
-        gameManager.LoadLevel();
 
         DriveTo(body, waypointManager.waypoints[0].gameObject, 10f);
         Run(body, 50);
@@ -119,7 +119,7 @@ public static class Program
     {
         for (int i = 0; i < frames; i++)
         {
-            if (GameStateRecorder.Instance.State != GameStateRecorder.RecorderState.Rewinding)
+            if (GameManager.Instance.GameState == GameState.Playing && GameStateRecorder.Instance.State != GameStateRecorder.RecorderState.Rewinding)
             {
                 body.transform.position += body.velocity * FrameTime;
             }

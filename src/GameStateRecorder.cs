@@ -28,7 +28,6 @@ public class GameStateRecorder : MonoBehaviour
     public float rewindSpeed = 1f;
 
     private List<IObjectStateRecorder> recorders = new List<IObjectStateRecorder>();
-    private float rewindTime;
     private float oldestTime;
 
     /// <summary>
@@ -73,12 +72,13 @@ public class GameStateRecorder : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts playing the recorders back from the current game time.
+    /// Starts playing the recorders back from the current game time. While rewinding, the game
+    /// clock reads the time the rewind has reached.
     /// </summary>
     public void StartRewind()
     {
         State = RecorderState.Rewinding;
-        rewindTime = GameManager.Instance.ElapsedTime;
+        float rewindTime = GameManager.Instance.ElapsedTime;
         oldestTime = Mathf.Max(0f, rewindTime - bufferLengthSeconds);
         for (int i = 0; i < recorders.Count; i++)
         {
@@ -87,15 +87,14 @@ public class GameStateRecorder : MonoBehaviour
     }
 
     /// <summary>
-    /// Ends the rewind at the time reached; the game clock goes back to it.
+    /// Ends the rewind at the time reached; the game goes on from there.
     /// </summary>
     public void StopRewind()
     {
         for (int i = 0; i < recorders.Count; i++)
         {
-            recorders[i].StopRewind(rewindTime);
+            recorders[i].StopRewind(GameManager.Instance.ElapsedTime);
         }
-        GameManager.Instance.ElapsedTime = rewindTime;
         State = RecorderState.Recording;
     }
 
@@ -106,7 +105,7 @@ public class GameStateRecorder : MonoBehaviour
     {
         if (State == RecorderState.Rewinding)
         {
-            rewindTime = Mathf.Max(oldestTime, rewindTime - Time.deltaTime * rewindSpeed);
+            float rewindTime = GameManager.Instance.ElapsedTime = Mathf.Max(oldestTime, GameManager.Instance.ElapsedTime - Time.deltaTime * rewindSpeed);
             for (int i = 0; i < recorders.Count; i++)
             {
                 recorders[i].SetFrame(rewindTime);

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using CyroRex;
-using DataManagement;
 using Hints;
 using Levels;
 using ParkingGame.GameConfiguration;
@@ -13,11 +11,11 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Level elements (jobs 1-10), each started by its own script in a scene loaded through GameManager.
+/// Level elements (jobs 1-10), each started by its own script in a scene whose GameManager loads the level.
 /// </summary>
 public class LevelElementsTests : SceneTest, IDisposable
 {
-    private const string LevelName = "levelElementsTest";
+    internal const string LevelName = "levelElementsTest";
 
     /// <summary>No script message may have thrown (the engine logs and goes on).</summary>
     public void Dispose()
@@ -25,21 +23,7 @@ public class LevelElementsTests : SceneTest, IDisposable
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    /// <summary>Saves the elements' parameters into the level file GameManager will load.</summary>
-    private static void WriteLevel(params LevelElement[] elements)
-    {
-        var level = new Dictionary<string, Dictionary<object, object>>();
-        foreach (LevelElement element in elements)
-        {
-            level[element.gameObject.name] = element.SaveElementParameters();
-        }
-        string dir = Path.Combine(AppContext.BaseDirectory, "Resources", "Levels");
-        Directory.CreateDirectory(dir);
-        File.WriteAllBytes(Path.Combine(dir, LevelName + ".bytes"), Serializer.Serialize(level));
-        Settings.GameSettings.Instance.levelSettings.LevelName = LevelName;
-    }
-
-    private static void Near(Vector3 expected, Vector3 actual)
+    internal static void Near(Vector3 expected, Vector3 actual)
     {
         Assert.True(Vector3.Distance(expected, actual) < 1e-3f, $"expected {expected}, got {actual}");
     }
@@ -67,13 +51,13 @@ public class LevelElementsTests : SceneTest, IDisposable
         birds.birdsAnimatorController = animator;
         sphere.radius = 6;
         sphere.center = new Vector3(1, 2, 3);
-        WriteLevel(birds);
+        SaveLevel(LevelName, birds);
         sphere.radius = 1;
         sphere.center = Vector3.one;
 
         go.SendMessage("OnTriggerEnter", VehicleCollider());
         Assert.True(animator.GetBool("Triggered"));
-        gm.LoadLevel();
+        Frames(1);
         Assert.False(animator.GetBool("Triggered"));
         Assert.Equal(6, sphere.radius);
         Near(new Vector3(1, 2, 3), sphere.center);
@@ -82,26 +66,42 @@ public class LevelElementsTests : SceneTest, IDisposable
         Assert.False(animator.GetBool("Triggered"));
     }
 
+    /// <summary>A wall whose animation type is set before it wakes, as a scene sets it.</summary>
+    internal static BlockingWall NewWall(string name, Material mat, BlockingWall.AnimationType type)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<MeshRenderer>().sharedMaterial = mat;
+        BlockingWall wall = go.AddComponent<BlockingWall>();
+        wall.animType = type;
+        go.SetActive(true);
+        return wall;
+    }
+
     [Fact]
     public void Job2_BlockingWallAnimatesSharedMaterialAndKeepsParams()
     {
-        GameManager gm = NewGameManager();
+        NewGameManager();
         Material pointing = new Material(Shader.Find("Unlit")), scaling = new Material(pointing);
-        BlockingWall NewWall(string name, Material mat, BlockingWall.AnimationType type)
-        {
-            GameObject go = new GameObject(name);
-            go.SetActive(false);
-            go.AddComponent<BoxCollider>();
-            go.AddComponent<MeshRenderer>().sharedMaterial = mat;
-            BlockingWall wall = go.AddComponent<BlockingWall>();
-            wall.animType = type;
-            go.SetActive(true);
-            return wall;
-        }
         BlockingWall wall = NewWall("Wall", pointing, BlockingWall.AnimationType.Pointing);
         NewWall("Wall2", scaling, BlockingWall.AnimationType.Scaling);
+        BoxCollider box = wall.GetComponent<BoxCollider>();
+        box.size = new Vector3(4, 3, 0.5f);
+        box.center = new Vector3(0, 1.5f, 0);
+        wall.waypointIndex = 2;
+        wall.deActivateAfterWaypointVisited = true;
+        SaveLevel(LevelName, wall);
+        box.size = box.center = Vector3.one;
+        wall.waypointIndex = -1;
+        wall.deActivateAfterWaypointVisited = false;
 
         Frames(1, 0.1f);
+        Near(new Vector3(4, 3, 0.5f), box.size);
+        Near(new Vector3(0, 1.5f, 0), box.center);
+        Assert.Equal(2, wall.waypointIndex);
+        Assert.True(wall.deActivateAfterWaypointVisited);
+
         float x = pointing.GetTextureOffset("_MainTex").x;
         float s = scaling.GetTextureScale("_MainTex").x;
         Frames(1, 0.1f);
@@ -111,21 +111,6 @@ public class LevelElementsTests : SceneTest, IDisposable
         Near(Color.Lerp(Color.black, Color.green, 0.08f - x), pointing.GetColor("_TintColor"));
         Assert.Equal(s - 0.08f, scaling.GetTextureScale("_MainTex").x, 3);
         Assert.Equal((1 - (s - 0.08f)) / 2, scaling.GetTextureOffset("_MainTex").x, 3);
-
-        BoxCollider box = wall.GetComponent<BoxCollider>();
-        box.size = new Vector3(4, 3, 0.5f);
-        box.center = new Vector3(0, 1.5f, 0);
-        wall.waypointIndex = 2;
-        wall.deActivateAfterWaypointVisited = true;
-        WriteLevel(wall);
-        box.size = box.center = Vector3.one;
-        wall.waypointIndex = -1;
-        wall.deActivateAfterWaypointVisited = false;
-        gm.LoadLevel();
-        Near(new Vector3(4, 3, 0.5f), box.size);
-        Near(new Vector3(0, 1.5f, 0), box.center);
-        Assert.Equal(2, wall.waypointIndex);
-        Assert.True(wall.deActivateAfterWaypointVisited);
     }
 
     private static (HintsTrigger, GameObject) NewHint()
@@ -161,39 +146,46 @@ public class LevelElementsTests : SceneTest, IDisposable
         Assert.True(hint.activeSelf);
     }
 
-    [Fact]
-    public void Job4_SignTextShowsWhileVehicleInsideAndKeepsParams()
+    /// <summary>A sign reading "SLOW DOWN" whose text shows at scale 2 while a vehicle is in its area.</summary>
+    internal static TextTrigger NewSign(out GameObject fontObject, out GameObject area)
     {
-        GameManager gm = NewGameManager();
         GameObject sign = new GameObject("Sign");
         TextTrigger textTrigger = sign.AddComponent<TextTrigger>();
-        GameObject fontObject = Child("Font", sign);
+        fontObject = Child("Font", sign);
         exSpriteFont font = textTrigger.font = fontObject.AddComponent<exSpriteFont>();
         fontObject.AddComponent<GameObjectAnimation>().duration = 0.5f;
-        GameObject area = Child("Area", sign);
+        area = Child("Area", sign);
         area.AddComponent<BoxCollider>().isTrigger = true;
         textTrigger.trigger = area.AddComponent<TriggerObject>();
         font.text = "SLOW DOWN";
-        fontObject.transform.position = new Vector3(1, 2, 3);
         fontObject.transform.localScale = new Vector3(2, 2, 2);
+        return textTrigger;
+    }
+
+    [Fact]
+    public void Job4_SignTextShowsWhileVehicleInsideAndKeepsParams()
+    {
+        NewGameManager();
+        TextTrigger textTrigger = NewSign(out GameObject fontObject, out GameObject area);
+        exSpriteFont font = textTrigger.font;
+        fontObject.transform.position = new Vector3(1, 2, 3);
         area.transform.position = new Vector3(0, 0, 5);
         area.transform.localScale = new Vector3(4, 2, 4);
         area.transform.localRotation = Quaternion.Euler(0, 90, 0);
-        WriteLevel(textTrigger);
+        SaveLevel(LevelName, textTrigger);
         font.text = string.Empty;
         fontObject.transform.position = area.transform.position = Vector3.zero;
         fontObject.transform.localScale = area.transform.localScale = Vector3.one;
         area.transform.localRotation = Quaternion.identity;
 
-        gm.LoadLevel();
+        Frames(1);
         Assert.Equal("SLOW DOWN", font.text);
         Near(new Vector3(1, 2, 3), fontObject.transform.position);
         Near(new Vector3(0, 0, 5), area.transform.position);
         Near(new Vector3(4, 2, 4), area.transform.localScale);
         Near(new Vector3(0, 90, 0), area.transform.localRotation.eulerAngles);
-
-        Frames(1);
         Near(Vector3.zero, fontObject.transform.localScale);
+
         BoxCollider body = VehicleCollider("Body"), wheel = VehicleCollider("Wheel");
         area.SendMessage("OnTriggerEnter", body);
         area.SendMessage("OnTriggerEnter", wheel);
@@ -212,27 +204,37 @@ public class LevelElementsTests : SceneTest, IDisposable
     [Fact]
     public void Job5_GhostSettingsKeptThroughLevelFile()
     {
-        GameManager gm = NewGameManager();
+        NewGameManager();
         GhostLevelElement ghost = new GameObject("Ghost").AddComponent<GhostLevelElement>();
         ghost.ghostAssetToLoad = "ghost_level03";
         ghost.loadGhostFileFromResources = true;
         ghost.recordGhostData = true;
         ghost.delayStart = 2.5f;
-        WriteLevel(ghost);
+        SaveLevel(LevelName, ghost);
         ghost.ghostAssetToLoad = null;
         ghost.loadGhostFileFromResources = ghost.recordGhostData = false;
         ghost.delayStart = 0;
-        gm.LoadLevel();
+        Frames(1);
         Assert.Equal("ghost_level03", ghost.ghostAssetToLoad);
         Assert.True(ghost.loadGhostFileFromResources);
         Assert.True(ghost.recordGhostData);
         Assert.Equal(2.5f, ghost.delayStart);
     }
 
-    private (GameManager, DeliveryPoint, Vehicle) NewDelivery()
+    /// <summary>A minimap with its map shown and its highlight marker hidden.</summary>
+    internal static Minimap NewMinimap()
     {
-        GameManager gm = NewGameManager();
-        Vehicle vehicle = new GameObject("Car").AddComponent<Vehicle>();
+        GameObject minimap = new GameObject("Minimap");
+        Minimap map = minimap.AddComponent<Minimap>();
+        map.map = Child("Map", minimap);
+        map.highlight = Child("Highlight", minimap);
+        map.highlight.SetActive(false);
+        return map;
+    }
+
+    /// <summary>A red delivery point at (10, 0, 20) for vehicles slower than 5.</summary>
+    internal static DeliveryPoint NewDelivery()
+    {
         GameObject go = new GameObject("Delivery");
         go.transform.position = new Vector3(10, 0, 20);
         go.AddComponent<BoxCollider>().isTrigger = true;
@@ -243,28 +245,26 @@ public class LevelElementsTests : SceneTest, IDisposable
         point.particle = area.AddComponent<ParticleWaypointVisual>();
         point.particleColor = Color.red;
         point.maxRequiredSpeed = 5;
-        return (gm, point, vehicle);
+        return point;
     }
 
     [Fact]
     public void Job6_DeliveryFinishesOnlyWhileSlowVehicleInside()
     {
-        GameObject minimap = new GameObject("Minimap");
-        Minimap map = minimap.AddComponent<Minimap>();
-        map.map = Child("Map", minimap);
-        map.highlight = Child("Highlight", minimap);
-        map.highlight.SetActive(false);
-        (GameManager gm, DeliveryPoint point, Vehicle vehicle) = NewDelivery();
+        GameManager gm = NewGameManager();
+        Minimap map = NewMinimap();
+        Vehicle vehicle = new GameObject("Car").AddComponent<Vehicle>();
+        DeliveryPoint point = NewDelivery();
         BoxCollider box = point.GetComponent<BoxCollider>();
         box.size = new Vector3(4, 2, 6);
         box.center = new Vector3(0, 1, 1);
         point.model.localPosition = new Vector3(0, 0, 2);
         point.model.localRotation = Quaternion.Euler(0, 45, 0);
-        WriteLevel(point);
+        SaveLevel(LevelName, point);
         box.size = box.center = point.model.localPosition = Vector3.one;
         point.model.localRotation = Quaternion.identity;
 
-        gm.LoadLevel();
+        Frames(1);
         Near(new Vector3(4, 2, 6), box.size);
         Near(new Vector3(0, 1, 1), box.center);
         Near(new Vector3(0, 0, 2), point.model.localPosition);
@@ -272,35 +272,38 @@ public class LevelElementsTests : SceneTest, IDisposable
         Near(new Vector3(0, 0, 1), point.particle.transform.localPosition);
         Near(new Vector3(4, 2, 6), point.particle.transform.localScale);
         Near(Color.red, point.particle.GetComponent<Renderer>().material.color);
-        Assert.Same(point, gm.FinishMonitor);
+        Assert.True(map.highlight.activeSelf);
+        Near(new Vector3(10, 0, 20), map.highlight.transform.position);
 
         int started = 0, finished = 0;
         gm.EndGameAnimationStarted += () => started++;
         gm.GameFinished += () => finished++;
-        vehicle.Velocity = 2;
-        Frames(1);
-        Assert.True(map.highlight.activeSelf);
-        Near(new Vector3(10, 0, 20), map.highlight.transform.position);
-        Assert.Equal(0, finished);
         point.SendMessage("OnTriggerEnter", VehicleCollider());
-        vehicle.Velocity = 8;
+        vehicle.Velocity = 5; // as fast as maxRequiredSpeed: not slow enough
         Frames(2);
         Assert.Equal(0, finished);
+        gm.RestartGame(); // the vehicle is no longer counted inside
         vehicle.Velocity = 2;
+        Frames(2);
+        Assert.Equal(0, finished);
+        point.SendMessage("OnTriggerEnter", VehicleCollider());
         Frames(2);
         Assert.Equal(1, started);
         Assert.Equal(1, finished);
         Assert.Equal(GameState.Finished, gm.GameState);
     }
 
-    [Fact]
-    public void Job7_CountdownLetsCarDriveAtGo()
+    internal static Car NewCar()
     {
-        GameManager gm = NewGameManager();
         GameObject carObject = new GameObject("Car");
         carObject.AddComponent<CarController>();
         carObject.AddComponent<Drivetrain>();
-        Car car = carObject.AddComponent<Car>();
+        return carObject.AddComponent<Car>();
+    }
+
+    /// <summary>A countdown with three red lights off, three green ones on and three frames off.</summary>
+    internal static DelayStart NewDelayStart()
+    {
         GameObject[] Lights(string name, bool on)
         {
             var lights = new[] { new GameObject(name + 0), new GameObject(name + 1), new GameObject(name + 2) };
@@ -310,15 +313,25 @@ public class LevelElementsTests : SceneTest, IDisposable
         GameObject go = new GameObject("DelayStart");
         go.SetActive(false);
         DelayStart delay = go.AddComponent<DelayStart>();
-        exSpriteFont number = delay.number = new GameObject("Number").AddComponent<exSpriteFont>();
-        number.text = "x";
+        delay.number = new GameObject("Number").AddComponent<exSpriteFont>();
+        delay.number.text = "x";
         delay.RedLights = Lights("Red", false);
         delay.GreenLights = Lights("Green", true);
         delay.LightFrames = Lights("Frame", false);
         go.SetActive(true);
+        return delay;
+    }
+
+    [Fact]
+    public void Job7_CountdownLetsCarDriveAtGo()
+    {
+        NewGameManager();
+        DelayStart delay = NewDelayStart();
+        Car car = NewCar();
+        exSpriteFont number = delay.number;
         int On(GameObject[] lights) => Array.FindAll(lights, l => l.activeSelf).Length;
 
-        gm.LoadLevel();
+        Frames(1);
         Assert.False(car.CanDrive);
         Assert.Equal(3, On(delay.RedLights));
         Assert.Equal(0, On(delay.GreenLights));
@@ -359,20 +372,31 @@ public class LevelElementsTests : SceneTest, IDisposable
         return props;
     }
 
-    [Fact]
-    public void Job8_TimeOfDayFollowsLocalHourOnLoadAndRestart()
+    internal static RealTimeManager NewRealTime()
     {
-        GameManager gm = NewGameManager();
         RealTimeManager manager = new GameObject("RealTime").AddComponent<RealTimeManager>();
         manager.Day = Props("Day", 0.9f);
         manager.Afternoon = Props("Afternoon", 0.6f);
         manager.Night = Props("Night", 0.2f);
+        return manager;
+    }
+
+    /// <summary>Sets the local time zone so that the local hour is now the given one.</summary>
+    private static void LocalHour(int hour)
+    {
+        int offset = ((hour - DateTime.UtcNow.Hour) % 24 + 24) % 24;
+        offset = offset > 14 ? offset - 24 : offset;
+        Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (offset > 0 ? "-" : "+") + Math.Abs(offset));
+        TimeZoneInfo.ClearCachedData();
+    }
+
+    [Fact]
+    public void Job8_TimeOfDayFollowsLocalHourOnLoadAndRestart()
+    {
+        GameManager gm = NewGameManager();
+        RealTimeManager manager = NewRealTime();
         Light sun = new GameObject("Sun").AddComponent<Light>();
-        Frames(1);
-        int hour = DateTime.Now.Hour;
-        TimeProperties expected = hour >= 7 && hour < 15 ? manager.Day : (hour >= 3 && hour < 19 ? manager.Afternoon : manager.Night);
-        gm.LoadLevel();
-        for (int i = 0; i < 2; i++)
+        void AssertTimeOfDay(TimeProperties expected)
         {
             Near(expected.grad1 * 2, RenderSettings.ambientSkyColor);
             Near(expected.grad2, RenderSettings.ambientEquatorColor);
@@ -382,10 +406,16 @@ public class LevelElementsTests : SceneTest, IDisposable
             Near(expected.lightColor, sun.color);
             Assert.Equal(expected.lightIntenity, sun.intensity);
             Assert.Equal(expected.lightShadowStrength, sun.shadowStrength);
-            RenderSettings.ambientSkyColor = Color.white;
-            sun.intensity = 0;
-            gm.RestartGame();
         }
+
+        LocalHour(10);
+        Frames(1);
+        AssertTimeOfDay(manager.Day);
+        LocalHour(22);
+        gm.RestartGame();
+        AssertTimeOfDay(manager.Night);
+        Environment.SetEnvironmentVariable("TZ", null);
+        TimeZoneInfo.ClearCachedData();
     }
 
     /// <summary>MiniGame levels hide the minimap and count down; Delivery has no entry (defaults).</summary>
@@ -413,12 +443,6 @@ public class LevelElementsTests : SceneTest, IDisposable
         return manager;
     }
 
-    private static void Load(GameManager gm, string level)
-    {
-        Settings.GameSettings.Instance.levelSettings.LevelName = level;
-        gm.LoadLevel();
-    }
-
     private static void AssertConfig(bool map, ScoringMode scoring, TimeFlow flow, TimeoutBehaviour timeout)
     {
         GameConfig c = GameConfigDataManager.Instance.Config;
@@ -428,13 +452,11 @@ public class LevelElementsTests : SceneTest, IDisposable
     [Fact]
     public void Job9_LevelTypePicksSettingsAndDestroyRestoresConfig()
     {
-        GameManager gm = NewGameManager();
-        GameObject minimap = new GameObject("Minimap");
-        GameObject mapObject = Child("Map", minimap);
-        minimap.AddComponent<Minimap>().map = mapObject;
+        NewGameManager();
+        GameObject mapObject = NewMinimap().map;
         LevelTypeManager manager = NewLevelTypeManager();
         LevelTypeSettings asset = manager.levelTypeSettingsAsset;
-        Load(gm, "level07");
+        Settings.GameSettings.Instance.levelSettings.LevelName = "level07";
         Frames(1);
         AssertConfig(false, ScoringMode.Time, TimeFlow.CountDown, TimeoutBehaviour.FailLevel);
         Assert.False(mapObject.activeSelf);
@@ -461,17 +483,6 @@ public class LevelElementsTests : SceneTest, IDisposable
     }
 
     [Fact]
-    public void DeliveryAtEqualSpeedDoesNotFinish()
-    {
-        (GameManager gm, DeliveryPoint point, Vehicle vehicle) = NewDelivery();
-        gm.LoadLevel();
-        point.SendMessage("OnTriggerEnter", VehicleCollider());
-        vehicle.Velocity = 5;
-        Frames(3);
-        Assert.Equal(GameState.Playing, gm.GameState);
-    }
-
-    [Fact]
     public void HintsTriggerIgnoresOtherLayers()
     {
         (HintsTrigger trigger, GameObject hint) = NewHint();
@@ -480,14 +491,16 @@ public class LevelElementsTests : SceneTest, IDisposable
     }
 
     [Fact]
-    public void LevelTypeFallsBackToDefaultsAndKeepsPreviousForUnlistedLevel()
+    public void LevelTypeWithoutSettingsTakesTheDefaultsAndAnUnlistedLevelChangesNothing()
     {
-        GameManager gm = NewGameManager();
-        NewLevelTypeManager();
-        Load(gm, "level08");
-        AssertConfig(true, ScoringMode.Time, TimeFlow.CountUp, TimeoutBehaviour.None);
-        Load(gm, "level07");
-        Load(gm, "level99");
-        AssertConfig(false, ScoringMode.Time, TimeFlow.CountDown, TimeoutBehaviour.FailLevel);
+        foreach ((string level, ScoringMode scoring) in new[] { ("level08", ScoringMode.Time), ("level99", ScoringMode.Stars) })
+        {
+            EngineHost.Clear();
+            NewGameManager();
+            NewLevelTypeManager();
+            Settings.GameSettings.Instance.levelSettings.LevelName = level;
+            Frames(1);
+            AssertConfig(true, scoring, TimeFlow.CountUp, TimeoutBehaviour.None);
+        }
     }
 }

@@ -17,7 +17,7 @@ public class MenusToggleViewTests : SceneTest
 
     public MenusToggleViewTests()
     {
-        GameManager manager = NewGameManager();
+        NewGameManager();
         cameras = new GameObject("Cameras").AddComponent<CameraSettingsManager>();
         cameras.CarCamera = new GameObject("CarCamera").AddComponent<Camera>();
         cameras.CabinCamera = new GameObject("CabinCamera").AddComponent<Camera>();
@@ -34,7 +34,6 @@ public class MenusToggleViewTests : SceneTest
         };
         car = new GameObject("Car").AddComponent<Vehicle>();
         car.transform.position = new Vector3(10, 0, 0);
-        manager.LoadLevel();
     }
 
     private void Click()
@@ -51,21 +50,19 @@ public class MenusToggleViewTests : SceneTest
     [Fact]
     public void PressAppliesTheNextViewAndVehicleLoadResetsToTheFirst()
     {
-        Assert.Equal((CameraType.Car, RelativeCameraPosition.Back), View());
         Click();
-        Frames(1);
-        Assert.Equal((CameraType.Car, RelativeCameraPosition.Top), View());
-        Assert.Equal(new Vector3(10, 5, -5), cameras.CarCamera.transform.position);
         Click();
         Assert.Equal(CameraType.Cabin, cameras.CurrentCamType);
         Assert.True(cameras.CabinCamera.gameObject.activeSelf);
         Assert.False(cameras.CarCamera.gameObject.activeSelf);
 
-        GameManager.Instance.LoadLevel();
+        Frames(1); // the vehicle loads
         Assert.Equal((CameraType.Car, RelativeCameraPosition.Back), View());
         Assert.True(cameras.CarCamera.gameObject.activeSelf);
         Click();
+        Frames(1);
         Assert.Equal((CameraType.Car, RelativeCameraPosition.Top), View());
+        Assert.Equal(new Vector3(10, 5, -5), cameras.CarCamera.transform.position);
     }
 
     [Fact]

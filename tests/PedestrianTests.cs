@@ -19,12 +19,13 @@ public class PedestrianTests : SceneTest, IDisposable
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    /// <summary>Game manager, recorder, device class, the car at the origin and a PedestrianManager pooling a pedestrian walking at 5.</summary>
-    private PedestrianManager Manager(int defaultPool, DevicePerformanceClass device = DevicePerformanceClass.Medium, params PedestrianPoolSize[] pool)
+    /// <summary>Game manager, recorder, a device with that many processors, the car at the origin and a PedestrianManager pooling a pedestrian walking at 5.</summary>
+    private PedestrianManager Manager(int defaultPool, int processors = 4, params PedestrianPoolSize[] pool)
     {
         game = NewGameManager();
         new GameObject("Recorder").AddComponent<GameStateRecorder>();
-        new GameObject("Device").AddComponent<DevicePerformance>().SetPerformanceClass(device);
+        SystemInfo.SetReportForTest(processors, 16384);
+        new GameObject("Device").AddComponent<DevicePerformance>();
         new GameObject("Car").AddComponent<Car>();
         routes = new GameObject("Routes").AddComponent<TrafficRouteContainer>();
         GameObject prefab = new GameObject("Pedestrian");
@@ -68,7 +69,7 @@ public class PedestrianTests : SceneTest, IDisposable
         Group(PointType.Pavement, 0, 0, 10, 20, 30, 40);
         Group(PointType.Road, 5, 0, 10, 20, 30, 40);
         Group(PointType.Pavement, 0, 500, 510, 520, 530);
-        game.LoadLevel();
+        Frames(1);
 
         // The pavement's inner points near the car; nothing on the road or far away.
         Assert.Equal(new[] { 10f, 20f, 30f }, manager.ActivePedestrians.Select(p => p.PedestrianPosition.x).OrderBy(x => x));
@@ -78,6 +79,10 @@ public class PedestrianTests : SceneTest, IDisposable
         crashed.gameObject.SendMessage("OnCollisionEnter", new Collision());
         crashed.GetComponent<Renderer>().isVisible = true;
         Frames(50, 0.1f);
+        // Two seconds rewound in sight: the clock, and the time it was last seen, go back to 3 s.
+        GameStateRecorder.Instance.StartRewind();
+        Frames(20, 0.1f);
+        GameStateRecorder.Instance.StopRewind();
         crashed.GetComponent<Renderer>().isVisible = false;
         Frames(25, 0.1f); // 2.5 s out of sight
         Assert.Contains(crashed, manager.ActivePedestrians);
@@ -105,7 +110,7 @@ public class PedestrianTests : SceneTest, IDisposable
         Connect(start, crossingGroup);
         Connect(crossingGroup, after);
         Connect(crossingGroup, other);
-        game.LoadLevel();
+        Frames(1);
         PedestrianBehaviour pedestrian = manager.ActivePedestrians[0];
         pedestrian.GetComponent<Renderer>().isVisible = true;
         return pedestrian;
@@ -114,14 +119,15 @@ public class PedestrianTests : SceneTest, IDisposable
     [Fact]
     public void PedestrianWalksItsPointsCrossesOnGreenAndStopsAdvancingWhenCrashed()
     {
-        PedestrianBehaviour pedestrian = WalkToCrossing(out TrafficLineGroup crossingGroup, out TrafficLineGroup after, out _);
+        PedestrianBehaviour pedestrian = WalkToCrossing(out TrafficLineGroup crossingGroup, out _, out TrafficLineGroup other);
         Assert.Equal(10f, pedestrian.PedestrianPosition.x);
 
-        Frames(100, 0.1f); // t = 10: waits at the crossing's last point, light red
+        Frames(100, 0.1f); // t = 10: waits at the crossing's last point, light red, connection 0 chosen
         Assert.Same(crossingGroup, pedestrian.CurrentGroup);
         Assert.InRange(pedestrian.PedestrianPosition.x, 34.2f, 35.8f);
+        pedestrian.NextGroup = 1; // a refused crossing keeps the group chosen
         Frames(25, 0.1f); // green since 12
-        Assert.Same(after, pedestrian.CurrentGroup);
+        Assert.Same(other, pedestrian.CurrentGroup);
         Assert.True(pedestrian.Agent.velocity.magnitude > 4f);
 
         pedestrian.gameObject.SendMessage("OnCollisionEnter", new Collision());
@@ -158,12 +164,12 @@ public class PedestrianTests : SceneTest, IDisposable
     }
 
     [Theory]
-    [InlineData(DevicePerformanceClass.High, 6)] // exact entry
-    [InlineData(DevicePerformanceClass.Medium, 2)] // best lower entry
-    [InlineData(DevicePerformanceClass.VeryLow, 1)] // none: the default
-    public void PoolSizeFollowsTheDeviceClass(DevicePerformanceClass device, int expected)
+    [InlineData(6, 6)] // High: exact entry
+    [InlineData(4, 2)] // Medium: best lower entry
+    [InlineData(1, 1)] // VeryLow: none, the default
+    public void PoolSizeFollowsTheDeviceClass(int processors, int expected)
     {
-        PedestrianManager manager = Manager(1, device,
+        PedestrianManager manager = Manager(1, processors,
             new PedestrianPoolSize { devicePerformance = DevicePerformanceClass.Low, pedestrianPoolSize = 2 },
             new PedestrianPoolSize { devicePerformance = DevicePerformanceClass.High, pedestrianPoolSize = 6 });
         Assert.Equal(expected, manager.transform.childCount);
@@ -175,25 +181,12 @@ public class PedestrianTests : SceneTest, IDisposable
         PedestrianManager manager = Manager(20);
         TrafficLineGroup dense = Group(PointType.Pavement, 0, 0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10);
         TrafficLineGroup sparse = Group(PointType.Pavement, 20, 0, 10, 20, 30, 40, 50, 60, 70);
-        game.LoadLevel();
+        Frames(1);
 
         List<Vector3> positions = manager.ActivePedestrians.Select(p => p.PedestrianPosition).ToList();
         Assert.Equal(manager.maxPedestriansOnGroup, sparse.ObjectsOnGroup);
         Assert.InRange(dense.ObjectsOnGroup, 1, 2);
         Assert.Equal(manager.maxPedestriansOnGroup + dense.ObjectsOnGroup, positions.Count);
         Assert.All(positions, p => Assert.Equal(1, positions.Count(q => (q - p).magnitude < manager.spawnDistanceToOthePedestrians)));
-    }
-
-    [Fact]
-    public void RefusedCrossingKeepsTheChosenGroup()
-    {
-        PedestrianBehaviour pedestrian = WalkToCrossing(out TrafficLineGroup crossingGroup, out _, out TrafficLineGroup other);
-        Frames(60, 0.1f); // refused at the red light, after choosing connection 0
-        pedestrian.NextGroup = 1;
-        Frames(40, 0.1f);
-        Assert.Same(crossingGroup, pedestrian.CurrentGroup);
-        Assert.Equal(1, pedestrian.NextGroup);
-        Frames(25, 0.1f);
-        Assert.Same(other, pedestrian.CurrentGroup);
     }
 }

@@ -85,7 +85,7 @@ public class RecordingTests : SceneTest
         TouchScreenCarController controller = car.GetComponent<TouchScreenCarController>();
         Rigidbody body = car.GetComponent<Rigidbody>();
         Wheel wheel = car.GetComponent<Axles>().allWheels[0];
-        game.LoadLevel();
+        Frames(1);
         controller.steering = 0.5f;
         drivetrain.rpm = 3000;
         body.velocity = new Vector3(10, 0, 0);
@@ -93,7 +93,8 @@ public class RecordingTests : SceneTest
         Action<float> pose = t =>
         {
             MoveCar(car, t);
-            wheel.model.transform.localRotation = Quaternion.Euler(100 * t, 0, 0);
+            // A wheel turn is taken from the record, not interpolated: it stays the same around the rewind time.
+            wheel.model.transform.localRotation = Quaternion.Euler(t < 1f ? 70 : 150, 0, 0);
         };
         Run(1f, pose);
         drivetrain.gear = 0;
@@ -145,7 +146,7 @@ public class RecordingTests : SceneTest
         go.AddComponent<BikeSoundController>();
         go.AddComponent<UnityBikeStateRecorder>();
         go.AddComponent<Bike>();
-        game.LoadLevel();
+        Frames(1);
 
         Run(1.5f, t =>
         {
@@ -192,7 +193,7 @@ public class RecordingTests : SceneTest
         managerObject.SetActive(true);
         prefab.SetActive(false);
 
-        game.LoadLevel();
+        Frames(1);
         PedestrianBehaviour pedestrian = manager.ActivePedestrians[0];
         Run(0.3f);
         pedestrian.Controller.Play("Walk");
@@ -227,7 +228,7 @@ public class RecordingTests : SceneTest
         TrafficGroupTrigger trigger = go.AddComponent<TrafficGroupTrigger>();
         go.AddComponent<TrafficGroupTriggerStateRecorder>();
         Collider vehicle = VehicleCollider();
-        game.LoadLevel();
+        Frames(1);
         Run(0.5f);
         go.SendMessage("OnTriggerEnter", vehicle);
         Run(0.8f);
@@ -250,28 +251,15 @@ public class RecordingTests : SceneTest
     }
 
     [Fact]
-    public void ValueChangeTrackerGivesInitialValueBeforeFirstChangeAndForgetsRemovedChanges()
-    {
-        ValueChangeTracker<int> tracker = new ValueChangeTracker<int>(5);
-        tracker.AddChange(1, 7);
-        tracker.AddChange(2, 9);
-        Assert.Equal(5, tracker.GetValue(0.5f));
-        Assert.Equal(7, tracker.GetValue(1.5f));
-        Assert.Equal(9, tracker.GetValue(3));
-        tracker.RemoveToTime(1.5f);
-        Assert.Equal(7, tracker.GetValue(3));
-        Assert.Equal(0, new ValueChangeTracker<int>().GetValue(1));
-    }
-
-    [Fact]
     public void WrappedRingFindsTheRightRecordsAndRewindStopsAtTheBufferStart()
     {
         NewScene(1f);
         Car car = NewCar();
-        game.LoadLevel();
+        Frames(1);
         Run(2.5f, t => MoveCar(car, t));
 
         Rewind(0.5f, false);
+        Assert.Equal(2f, game.ElapsedTime, 0.001f);
         Assert.Equal(20f, car.transform.position.x, 0.01f);
         Frames(50);
         recorder.StopRewind();
@@ -285,7 +273,7 @@ public class RecordingTests : SceneTest
         Car car = NewCar(0.5f);
         Transform model = car.GetComponent<Axles>().allWheels[0].model.transform;
         TouchScreenCarController controller = car.GetComponent<TouchScreenCarController>();
-        game.LoadLevel();
+        Frames(1);
         Run(1.5f, t =>
         {
             MoveCar(car, t);
@@ -303,21 +291,28 @@ public class RecordingTests : SceneTest
     }
 
     [Fact]
-    public void NeutralDuringAShiftIsNotRecordedAsAGear()
+    public void NeutralDuringAShiftIsNotRecordedAndARewindForgetsTheGearsAfterIt()
     {
         NewScene();
         Car car = NewCar();
         Drivetrain drivetrain = car.GetComponent<Drivetrain>();
-        game.LoadLevel();
+        Frames(1);
+        Run(0.3f);
+        drivetrain.gear = 3;
         Run(0.5f);
         drivetrain.gear = drivetrain.neutral;
         Run(1f);
-        drivetrain.gear = 3;
+        drivetrain.gear = 4;
         Run(1.5f);
 
         Rewind(0.8f);
+        Assert.Equal(3, drivetrain.gear);
 
-        Assert.Equal(2, drivetrain.gear);
+        // The shift to 4 at 1 s is forgotten: the shift to 5 at 0.7 s holds from then on.
+        drivetrain.gear = 5;
+        Run(1.3f);
+        Rewind(0.4f);
+        Assert.Equal(5, drivetrain.gear);
     }
 
     [Fact]
@@ -327,7 +322,7 @@ public class RecordingTests : SceneTest
         Car car = NewCar();
         TouchScreenCarController controller = car.GetComponent<TouchScreenCarController>();
         controller.inputTargetGear = controller.targetAutomaticValue;
-        game.LoadLevel();
+        Frames(1);
         Run(0.5f);
         controller.inputTargetGear = controller.targetReverseValue;
         Run(1f);

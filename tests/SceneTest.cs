@@ -1,5 +1,10 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
+using DataManagement;
 using ParkingGame.Gameplay;
+using ParkingGame.Levels;
 using UnityEngine;
 using Xunit;
 
@@ -14,7 +19,7 @@ public abstract class SceneTest
     {
         EngineHost.Clear();
         typeof(Settings.GameSettings).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-        Random.InitState(1);
+        UnityEngine.Random.InitState(1);
     }
 
     /// <summary>Runs n frames of the engine.</summary>
@@ -26,6 +31,21 @@ public abstract class SceneTest
         }
     }
 
+    /// <summary>Writes a level file as the level editor saves it, from the elements' own parameters, and picks that level.</summary>
+    protected static void SaveLevel(string levelName, params LevelElement[] elements)
+    {
+        Dictionary<string, Dictionary<object, object>> level = new Dictionary<string, Dictionary<object, object>>();
+        foreach (LevelElement element in elements)
+        {
+            level[element.gameObject.name] = element.SaveElementParameters();
+        }
+        string path = Path.Combine(AppContext.BaseDirectory, "Resources", "Levels", levelName + ".bytes");
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllBytes(path, Serializer.Serialize(level));
+        Settings.GameSettings.Instance.levelSettings.LevelName = levelName;
+    }
+
+    /// <summary>The scene's GameManager, made first as the script execution order puts it; it loads the level at the first frame.</summary>
     protected static GameManager NewGameManager()
     {
         return new GameObject("GameManager").AddComponent<GameManager>();

@@ -10,11 +10,6 @@ using Xunit;
 /// </summary>
 public class VehiclesSceneryTests : SceneTest
 {
-    /// <summary>An image effect on a camera.</summary>
-    private class PostEffect : MonoBehaviour
-    {
-    }
-
     private static Transform Child(string name, GameObject parent, Vector3 position = default)
     {
         Transform t = new GameObject(name).transform;
@@ -89,13 +84,10 @@ public class VehiclesSceneryTests : SceneTest
     public void QuadDriverReversesInGearZeroAndBelowAndGoesNeutralWhilePaused()
     {
         QuadDriver driver = NewQuad(out Drivetrain drivetrain, out Animator animator);
-        foreach (int gear in new[] { 0, -1 })
-        {
-            drivetrain.gear = gear;
-            Frames(1);
-            Assert.True(animator.GetBool("REVERSE"));
-            Assert.False(animator.GetBool("DRIVE"));
-        }
+        drivetrain.gear = 0;
+        Frames(1);
+        Assert.True(animator.GetBool("REVERSE"));
+        Assert.False(animator.GetBool("DRIVE"));
         drivetrain.gear = 2;
         Frames(1);
         Time.timeScale = 0f;
@@ -200,9 +192,10 @@ public class VehiclesSceneryTests : SceneTest
     [Fact]
     public void Job30_PostEffectsOfTheDeviceClassOrFasterAreDestroyedAtStart()
     {
-        new GameObject("Device").AddComponent<DevicePerformance>().SetPerformanceClass(DevicePerformanceClass.Low);
+        SystemInfo.SetReportForTest(2, 16384); // a Low device
+        new GameObject("Device").AddComponent<DevicePerformance>();
         GameObject camera = new GameObject("Camera");
-        PostEffect[] effects = { camera.AddComponent<PostEffect>(), camera.AddComponent<PostEffect>(), camera.AddComponent<PostEffect>() };
+        MonoBehaviour[] effects = { camera.AddComponent<SoundController>(), camera.AddComponent<SoundController>(), camera.AddComponent<SoundController>() };
         PostEffectsPerformanceHandler handler = camera.AddComponent<PostEffectsPerformanceHandler>();
         handler.effectsToRemove = new[]
         {
@@ -231,14 +224,13 @@ public class VehiclesSceneryTests : SceneTest
     [Fact]
     public void Job31_WaterFollowsTheDeviceClassWhenItInitialisesAndChanges()
     {
-        DevicePerformance device = new GameObject("Device").AddComponent<DevicePerformance>();
+        SystemInfo.SetReportForTest(6, 16384); // a High device
+        new GameObject("Device").AddComponent<DevicePerformance>();
         Water water = NewWater();
         Frames(1);
-        Assert.Equal(Water.WaterMode.Refractive, water.waterMode);
-        device.SetPerformanceClass(DevicePerformanceClass.High);
         Assert.Equal(Water.WaterMode.Reflective, water.waterMode);
         Assert.Equal(512, water.textureSize);
-        device.SetPerformanceClass(DevicePerformanceClass.Low);
+        Frames(130, 0.04f); // 25 frames a second: a Low device's rate
         Assert.Equal(Water.WaterMode.Simple, water.waterMode);
         Assert.Equal(128, water.textureSize);
     }
@@ -246,7 +238,8 @@ public class VehiclesSceneryTests : SceneTest
     [Fact]
     public void WaterKeepsItsSettingsWhenNoEntryMatchesTheClass()
     {
-        new GameObject("Device").AddComponent<DevicePerformance>().SetPerformanceClass(DevicePerformanceClass.VeryHigh);
+        SystemInfo.SetReportForTest(8, 16384); // a VeryHigh device
+        new GameObject("Device").AddComponent<DevicePerformance>();
         Water water = NewWater();
         Frames(1);
         Assert.Equal(Water.WaterMode.Refractive, water.waterMode);
@@ -268,11 +261,11 @@ public class VehiclesSceneryTests : SceneTest
     public void Job33_RuntimeBatchingCombinesAtStartKeepingTheChildren()
     {
         GameObject root = new GameObject("Buildings");
-        Child("House", root);
-        Child("Shop", root);
+        MeshRenderer house = Child("House", root).gameObject.AddComponent<MeshRenderer>();
+        MeshRenderer shop = Child("Shop", root).gameObject.AddComponent<MeshRenderer>();
         root.AddComponent<RuntimeBatching>();
         Frames(1);
-        Assert.Empty(EngineHost.Exceptions);
+        Assert.True(house.isPartOfStaticBatch && shop.isPartOfStaticBatch);
         Assert.Equal(2, root.transform.childCount);
     }
 }

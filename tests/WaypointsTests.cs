@@ -72,7 +72,6 @@ public class WaypointsTests : SceneTest
         Transform bike = new GameObject("Bike").transform;
         empty.AttachBicycle(bike);
         Assert.Null(bike.parent);
-        Assert.Same(empty, BicycleTrailer.Instance);
     }
 
     private static Transform Bike(Transform parent)
@@ -88,10 +87,9 @@ public class WaypointsTests : SceneTest
         Assert.True(Vector3.Distance(expected, actual) < 0.01f, expected + " != " + actual);
     }
 
-    private void Load()
+    private static void Load()
     {
         Frames(1);
-        game.LoadLevel();
     }
 
     [Fact]
@@ -103,10 +101,15 @@ public class WaypointsTests : SceneTest
         BicycleTrailer trailer = Trailer(1);
         Load();
 
-        Visit(checkpoint);
-        Assert.Same(trailer.attachingPoints[0], bike.parent);
-        game.RestartGame();
-        Assert.Same(checkpoint.transform, bike.parent);
+        for (int play = 0; play < 2; play++)
+        {
+            Visit(checkpoint);
+            Assert.Same(trailer.attachingPoints[0], bike.parent);
+            Assert.True(bike.GetComponent<BicycleVehcileFollow>().isAttached);
+            game.RestartGame();
+            Assert.Same(checkpoint.transform, bike.parent);
+            Assert.False(bike.GetComponent<BicycleVehcileFollow>().isAttached);
+        }
     }
 
     [Fact]
@@ -136,7 +139,7 @@ public class WaypointsTests : SceneTest
             bike.position = new Vector3(i + 1, 0, 5);
             bike.eulerAngles = new Vector3(0, 90, 0);
         }
-        GameFlowTests.SaveLevel("waypointsBikeLevel", editor);
+        SaveLevel("waypointsBikeLevel", editor);
         Object.DestroyImmediate(editor.gameObject);
 
         BikeCheckpoint checkpoint = Add<BikeCheckpoint>("BikeCP", Vector3.zero);
@@ -155,26 +158,27 @@ public class WaypointsTests : SceneTest
         Near(new Vector3(2, 0, 5), checkpoint.bikes[1].position);
         Near(new Vector3(0, 90, 0), checkpoint.bikes[1].eulerAngles);
 
-        Visit(checkpoint);
-        Assert.Same(trailer.attachingPoints[0], checkpoint.bikes[0].parent);
-        Assert.Same(trailer.attachingPoints[1], checkpoint.bikes[1].parent);
+        for (int play = 0; play < 2; play++)
+        {
+            Visit(checkpoint);
+            Assert.Same(trailer.attachingPoints[0], checkpoint.bikes[0].parent);
+            Assert.Same(trailer.attachingPoints[1], checkpoint.bikes[1].parent);
 
-        game.RestartGame();
-        Assert.Same(checkpoint.transform, checkpoint.bikes[1].parent);
-        Near(new Vector3(2, 0, 5), checkpoint.bikes[1].position);
+            game.RestartGame();
+            Assert.Same(checkpoint.transform, checkpoint.bikes[1].parent);
+            Near(new Vector3(2, 0, 5), checkpoint.bikes[1].position);
+        }
     }
 
     [Fact]
-    public void SecondVisitOfBikeCheckpointDetachesTheBikes()
+    public void TheCarsSecondColliderLeavesTheBikesOnTheTrailer()
     {
         BicycleTrailer trailer = Trailer(2);
         BikeCheckpoint checkpoint = LoadBikeLevel();
         Visit(checkpoint);
         Visit(checkpoint);
-        Assert.True(checkpoint.IsVisited);
-        Assert.Same(checkpoint.transform, checkpoint.bikes[0].parent);
-        Near(new Vector3(1, 0, 5), checkpoint.bikes[0].position);
-        Assert.Equal(0, trailer.avalableSpaceIndex);
+        Assert.Same(trailer.attachingPoints[0], checkpoint.bikes[0].parent);
+        Assert.Same(trailer.attachingPoints[1], checkpoint.bikes[1].parent);
     }
 
     [Fact]

@@ -54,19 +54,11 @@ namespace ParkingGame.Gameplay
             }
         }
 
-        private void Update()
-        {
-            if (GameState == GameState.Playing)
-            {
-                ElapsedTime += Time.deltaTime;
-            }
-        }
-
         /// <summary>
-        /// Loads the level chosen in the game settings: its elements get their saved parameters,
-        /// then the vehicle and level events are raised.
+        /// The game scene plays the level set in the game settings. This object comes first in the
+        /// scene, so the elements get their parameters before their own Start.
         /// </summary>
-        public void LoadLevel()
+        private void Start()
         {
             LevelSettings settings = Settings.GameSettings.Instance.levelSettings;
             CurrentLevelSettings = new LevelSettings
@@ -94,14 +86,28 @@ namespace ParkingGame.Gameplay
                     }
                 }
             }
+        }
 
-            Vehicle = FindObjectOfType<Vehicle>();
-            FinishMonitor = FindObjectOfType<GameFinishMonitor>();
-            Trailers = FindObjectsOfType<BicycleTrailer>();
-            ElapsedTime = 0;
-            VehicleLoaded?.Invoke();
-            LevelLoaded?.Invoke();
-            GameState = GameState.Playing;
+        /// <summary>
+        /// The first frame, after every Start, ends the loading; then the clock runs while playing.
+        /// While rewinding, the recorder sets the clock to the time it has reached.
+        /// </summary>
+        private void Update()
+        {
+            if (GameState == GameState.LoadingLevel)
+            {
+                Vehicle = FindObjectOfType<Vehicle>();
+                FinishMonitor = FindObjectOfType<GameFinishMonitor>();
+                Trailers = FindObjectsOfType<BicycleTrailer>();
+                ElapsedTime = 0;
+                VehicleLoaded?.Invoke();
+                LevelLoaded?.Invoke();
+                GameState = GameState.Playing;
+            }
+            else if (GameState == GameState.Playing && !(GameStateRecorder.Instance && GameStateRecorder.Instance.State == GameStateRecorder.RecorderState.Rewinding))
+            {
+                ElapsedTime += Time.deltaTime;
+            }
         }
 
         /// <summary>
@@ -113,6 +119,11 @@ namespace ParkingGame.Gameplay
             foreach (LevelElement element in FindObjectsOfType<LevelElement>())
             {
                 element.ResetObjectState();
+            }
+            // The bikes are back at their checkpoints: each trailer fills from its first point again.
+            foreach (BicycleTrailer trailer in Trailers)
+            {
+                trailer.avalableSpaceIndex = trailer.attachingPoints.Count > 0 ? 0 : -1;
             }
             ElapsedTime = 0;
             GameState = GameState.Playing;

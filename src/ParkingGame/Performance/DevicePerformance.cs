@@ -4,10 +4,23 @@ namespace ParkingGame.Performance
     using UnityEngine;
 
     /// <summary>
-    /// Holds the device's performance class and tells listeners when it is set.
+    /// Works out the device's performance class: from what the device reports of itself when
+    /// this wakes, then from the frame rate measured while the game runs.
     /// </summary>
     public class DevicePerformance : MonoBehaviour
     {
+        /// <summary>
+        /// Seconds of frames averaged before the frame rate decides the class.
+        /// </summary>
+        private const float MeasureSeconds = 5f;
+
+        /// <summary>
+        /// Least processors, memory (MB) and average frame rate of each class, slowest first.
+        /// </summary>
+        private static readonly int[] MinProcessors = { 0, 2, 4, 6, 8 };
+        private static readonly int[] MinMemory = { 0, 2048, 3072, 4096, 6144 };
+        private static readonly float[] MinFrameRate = { 0f, 20f, 30f, 45f, 55f };
+
         /// <summary>
         /// The last one woken.
         /// </summary>
@@ -27,9 +40,36 @@ namespace ParkingGame.Performance
 
         public bool IsInitialized { get; private set; }
 
+        private float measuredSeconds;
+        private int measuredFrames;
+
         private void Awake()
         {
             Instance = this;
+            int byProcessors = Array.FindLastIndex(MinProcessors, count => SystemInfo.processorCount >= count);
+            int byMemory = Array.FindLastIndex(MinMemory, size => SystemInfo.systemMemorySize >= size);
+            SetPerformanceClass((DevicePerformanceClass)Math.Min(byProcessors, byMemory));
+        }
+
+        private void OnDestroy()
+        {
+            if (Instance == this)
+            {
+                Instance = null;
+            }
+        }
+
+        private void Update()
+        {
+            measuredSeconds += Time.unscaledDeltaTime;
+            measuredFrames++;
+            if (measuredSeconds >= MeasureSeconds)
+            {
+                float frameRate = measuredFrames / measuredSeconds;
+                SetPerformanceClass((DevicePerformanceClass)Array.FindLastIndex(MinFrameRate, rate => frameRate >= rate));
+                measuredSeconds = 0f;
+                measuredFrames = 0;
+            }
         }
 
         /// <summary>
@@ -40,10 +80,7 @@ namespace ParkingGame.Performance
             return PerformanceClass <= performanceClass;
         }
 
-        /// <summary>
-        /// Sets the class found for this device.
-        /// </summary>
-        public void SetPerformanceClass(DevicePerformanceClass performanceClass)
+        private void SetPerformanceClass(DevicePerformanceClass performanceClass)
         {
             bool changed = performanceClass != PerformanceClass;
             PerformanceClass = performanceClass;

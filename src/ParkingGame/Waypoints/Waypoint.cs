@@ -6,7 +6,7 @@ namespace ParkingGame.Waypoints
 {
     /// <summary>
     /// A place the player's vehicle has to drive through. A Vehicle-layer collider entering visits
-    /// it; walls registered with it are shown or hidden with its visited state.
+    /// it once; walls registered with it are shown or hidden with its visited state.
     /// </summary>
     public class Waypoint : LevelElement
     {
@@ -56,7 +56,8 @@ namespace ParkingGame.Waypoints
 
         private void OnTriggerEnter(Collider other)
         {
-            if (other.gameObject.layer == vehicleLayer)
+            // A vehicle has several Vehicle-layer colliders: only the first one in visits it.
+            if (other.gameObject.layer == vehicleLayer && !IsVisited)
             {
                 IsVisited = true;
             }
