@@ -14,11 +14,6 @@ namespace Hints
         /// </summary>
         public GameObject[] hints;
 
-        /// <summary>
-        /// Number of the hint shown last, -1 before any.
-        /// </summary>
-        public int ShownHint { get; private set; } = -1;
-
         private void Awake()
         {
             Instance = this;
@@ -34,7 +29,6 @@ namespace Hints
 
         public void ShowHint(int number)
         {
-            ShownHint = number;
             hints[number].SetActive(true);
         }
     }
