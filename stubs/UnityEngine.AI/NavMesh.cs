@@ -3,9 +3,6 @@ using UnityEngine;
 
 namespace UnityEngine.AI
 {
-    public enum ObstacleAvoidanceType { NoObstacleAvoidance = 0, LowQualityObstacleAvoidance = 1, MedQualityObstacleAvoidance = 2, GoodQualityObstacleAvoidance = 3, HighQualityObstacleAvoidance = 4 }
-    public enum NavMeshObstacleShape { Capsule = 0, Box = 1 }
-
     // No navigation mesh: the path is the straight line to the destination, walked at speed each frame
     // while the agent is enabled and not stopped.
     public class NavMeshAgent : Behaviour
@@ -15,25 +12,14 @@ namespace UnityEngine.AI
         Vector3 m_Velocity;
 
         public float speed { get; set; } = 3.5f;
-        public float angularSpeed { get; set; } = 120f;
-        public float acceleration { get; set; } = 8f;
         public float stoppingDistance { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
-        public float baseOffset { get; set; }
         public int avoidancePriority { get; set; } = 50;
-        public ObstacleAvoidanceType obstacleAvoidanceType { get; set; } = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
-        public bool autoBraking { get; set; } = true;
-        public bool autoRepath { get; set; } = true;
         public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
-        public int areaMask { get; set; } = -1;
         public bool isStopped { get; set; }
         public bool isOnNavMesh => enabled && gameObject.activeInHierarchy;
-        public bool hasPath => m_HasPath;
-        public bool pathPending => false;
-        public Vector3 nextPosition => transform.position;
-        public Vector3 steeringTarget => m_HasPath ? m_Destination : transform.position;
 
         public Vector3 destination
         {
@@ -58,13 +44,9 @@ namespace UnityEngine.AI
             get => enabled && !isStopped && m_HasPath && gameObject.activeInHierarchy ? m_Velocity : Vector3.zero;
             set => m_Velocity = value;
         }
-        public Vector3 desiredVelocity => velocity;
 
-        public void ResetPath() { m_HasPath = false; m_Velocity = Vector3.zero; }
-        public bool Warp(Vector3 newPosition) { transform.position = newPosition; m_HasPath = false; m_Velocity = Vector3.zero; return true; }
         public void Move(Vector3 offset) => transform.position += offset;
         public void Stop() => isStopped = true;
-        public void Resume() => isStopped = false;
 
         internal override void EngineUpdate()
         {
@@ -83,15 +65,12 @@ namespace UnityEngine.AI
 
     public class NavMeshObstacle : Behaviour
     {
-        public NavMeshObstacleShape shape { get; set; } = NavMeshObstacleShape.Box;
         public Vector3 size { get; set; } = Vector3.one;
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 1f;
         public bool carving { get; set; }
         public float carvingMoveThreshold { get; set; } = 0.1f;
-        public float carvingTimeToStationary { get; set; } = 0.5f;
-        public bool carveOnlyStationary { get; set; } = true;
         public Vector3 velocity { get; set; }
     }
 }

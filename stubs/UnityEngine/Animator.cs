@@ -13,34 +13,24 @@ namespace UnityEngine
         internal float m_NormalizedTime, m_Length, m_Speed;
 
         public int fullPathHash => m_FullPath;
-        public int shortNameHash => m_ShortName;
-        public int nameHash => m_FullPath;
         public float normalizedTime => m_NormalizedTime;
         public float length => m_Length;
         public float speed => m_Speed;
         public bool IsName(string name) { int h = Animator.StringToHash(name); return h == m_FullPath || h == m_ShortName; }
     }
 
-    public class RuntimeAnimatorController : Object { }
-
     public class Animator : Behaviour
     {
         static readonly Dictionary<int, string> s_HashNames = new Dictionary<int, string>();
 
         Dictionary<int, float> m_Floats = new Dictionary<int, float>();
-        Dictionary<int, int> m_Ints = new Dictionary<int, int>();
         Dictionary<int, bool> m_Bools = new Dictionary<int, bool>();
         Dictionary<int, AnimatorStateInfo> m_States = new Dictionary<int, AnimatorStateInfo>();
         Dictionary<int, Vector3> m_IKPositions = new Dictionary<int, Vector3>();
-        Dictionary<int, Quaternion> m_IKRotations = new Dictionary<int, Quaternion>();
         Dictionary<int, float> m_IKPositionWeights = new Dictionary<int, float>();
         Dictionary<int, float> m_IKRotationWeights = new Dictionary<int, float>();
-        Vector3 m_LookAtPosition;
-        float m_LookAtWeight;
 
         public float speed { get; set; } = 1f;
-        public bool applyRootMotion { get; set; }
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         // CRC-32 of the UTF-8 name, as Unity uses; the name is remembered to tell full paths from short names.
         public static int StringToHash(string name)
@@ -60,19 +50,13 @@ namespace UnityEngine
         public void SetFloat(int id, float value) => m_Floats[id] = value;
         public float GetFloat(string name) => GetFloat(StringToHash(name));
         public float GetFloat(int id) => m_Floats.TryGetValue(id, out float v) ? v : 0f;
-        public void SetInteger(string name, int value) => m_Ints[StringToHash(name)] = value;
-        public void SetInteger(int id, int value) => m_Ints[id] = value;
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-        public int GetInteger(int id) => m_Ints.TryGetValue(id, out int v) ? v : 0;
         public void SetBool(string name, bool value) => m_Bools[StringToHash(name)] = value;
         public void SetBool(int id, bool value) => m_Bools[id] = value;
         public bool GetBool(string name) => GetBool(StringToHash(name));
         public bool GetBool(int id) => m_Bools.TryGetValue(id, out bool v) && v;
-        // A trigger stays set until ResetTrigger (no transition consumes it here); GetBool reads it.
+        // A trigger stays set (no transition consumes it here); GetBool reads it.
         public void SetTrigger(string name) => SetBool(name, true);
         public void SetTrigger(int id) => SetBool(id, true);
-        public void ResetTrigger(string name) => SetBool(name, false);
-        public void ResetTrigger(int id) => SetBool(id, false);
 
         public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
         public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
@@ -102,17 +86,12 @@ namespace UnityEngine
 
         public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) => m_IKPositions[(int)goal] = goalPosition;
         public Vector3 GetIKPosition(AvatarIKGoal goal) => m_IKPositions.TryGetValue((int)goal, out Vector3 v) ? v : transform.position;
-        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) => m_IKRotations[(int)goal] = goalRotation;
-        public Quaternion GetIKRotation(AvatarIKGoal goal) => m_IKRotations.TryGetValue((int)goal, out Quaternion v) ? v : transform.rotation;
+        // IK rotations and the look-at weight are not kept: nothing reads them back.
+        public void SetIKRotation(AvatarIKGoal goal, Quaternion goalRotation) { }
         public void SetIKPositionWeight(AvatarIKGoal goal, float value) => m_IKPositionWeights[(int)goal] = Mathf.Clamp01(value);
         public float GetIKPositionWeight(AvatarIKGoal goal) => m_IKPositionWeights.TryGetValue((int)goal, out float v) ? v : 0f;
         public void SetIKRotationWeight(AvatarIKGoal goal, float value) => m_IKRotationWeights[(int)goal] = Mathf.Clamp01(value);
         public float GetIKRotationWeight(AvatarIKGoal goal) => m_IKRotationWeights.TryGetValue((int)goal, out float v) ? v : 0f;
-        public void SetLookAtPosition(Vector3 lookAtPosition) => m_LookAtPosition = lookAtPosition;
-        public void SetLookAtWeight(float weight) => m_LookAtWeight = Mathf.Clamp01(weight);
-        public void SetLookAtWeight(float weight, float bodyWeight, float headWeight = 1f, float eyesWeight = 0f, float clampWeight = 0.5f) => m_LookAtWeight = Mathf.Clamp01(weight);
-        // Host-side reading of the look-at goal (Unity has no getter).
-        public float lookAtWeight => m_LookAtWeight;
-        public Vector3 lookAtPosition => m_LookAtPosition;
+        public void SetLookAtWeight(float weight) { }
     }
 }

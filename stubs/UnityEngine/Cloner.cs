@@ -56,7 +56,7 @@ namespace UnityEngine
 
         static GameObject CreateTree(GameObject src, Dictionary<Object, Object> map, List<GameObject> created)
         {
-            var go = new GameObject(src.name, false) { layer = src.layer, tag = src.tag };
+            var go = new GameObject(src.name, false) { layer = src.layer };
             go.m_ActiveSelf = src.m_ActiveSelf;
             created.Add(go);
             map[src] = go;

@@ -21,14 +21,7 @@ namespace UnityEngine
         // When true, a script exception is rethrown to the caller of RunFrame / AddComponent / SendMessage instead.
         public static bool RethrowExceptions;
 
-        public static bool InFrame => s_InFrame;
-
         // ---- frames ----
-
-        public static void RunFrames(int count, float deltaTime)
-        {
-            for (int i = 0; i < count; i++) RunFrame(deltaTime);
-        }
 
         // One frame: Starts, FixedUpdate (once), Update, agents, Invoke and coroutines, OnAnimatorIK,
         // LateUpdate, WaitForEndOfFrame coroutines, then the Destroys that are due.
@@ -107,7 +100,7 @@ namespace UnityEngine
             foreach (MonoBehaviour.PendingInvoke inv in mb.m_Invokes.ToArray())
             {
                 if (Time.timeAsDouble < inv.time || !IsLive(mb)) continue;
-                if (inv.repeatRate > 0f) inv.time += inv.repeatRate; else mb.m_Invokes.Remove(inv);
+                mb.m_Invokes.Remove(inv);
                 if (!CallMessage(mb, inv.method)) Debug.LogError("Trying to Invoke method: " + mb.GetType().Name + "." + inv.method + " couldn't be called.", mb);
             }
         }
@@ -371,7 +364,6 @@ namespace UnityEngine
             RenderSettings.Reset();
             Resources.Reset();
             SceneManagement.SceneManager.Reset();
-            SystemInfo.Reset();
         }
     }
 

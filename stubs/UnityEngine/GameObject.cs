@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's GameObject: name, layer, tag, active state, components, Find and SendMessage.
+// Stand-in for UnityEngine's GameObject: name, layer, active state, components, Find and SendMessage.
 using System;
 using System.Collections.Generic;
 
@@ -9,10 +9,8 @@ namespace UnityEngine
         [NonSerialized] internal readonly List<Component> m_Components = new List<Component>();
         [NonSerialized] internal Transform m_Transform;
         [NonSerialized] internal bool m_ActiveSelf = true;
-        [NonSerialized] internal bool m_DontDestroyOnLoad;
 
         public int layer;
-        public string tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, new Type[0]) { }
@@ -58,8 +56,6 @@ namespace UnityEngine
             else if (before && !after) EngineHost.Deactivate(this);
         }
 
-        public bool CompareTag(string tag) => this.tag == tag;
-
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type componentType) => EngineHost.AddComponent(this, componentType);
 
@@ -70,10 +66,6 @@ namespace UnityEngine
             foreach (Component c in m_Components) if (type.IsInstanceOfType(c) && !c.m_Destroyed) return c;
             return null;
         }
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-        public T[] GetComponents<T>() => GetComponents<T>(typeof(T)).ToArray();
-        public Component[] GetComponents(Type type) => GetComponents<Component>(type).ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>(typeof(T))); }
         List<T> GetComponents<T>(Type type)
         {
             var list = new List<T>();
@@ -131,18 +123,10 @@ namespace UnityEngine
             }
             return null;
         }
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-                if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>(typeof(T)));
-            return list.ToArray();
-        }
 
         // Calls the named method (any access, 0 or 1 parameter) on every MonoBehaviour of this object.
         public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             CheckAlive();
@@ -154,12 +138,6 @@ namespace UnityEngine
         {
             foreach (GameObject go in EngineHost.AllGameObjects())
                 if (go.name == name && go.activeInHierarchy) return go;
-            return null;
-        }
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            foreach (GameObject go in EngineHost.AllGameObjects())
-                if (go.tag == tag && go.activeInHierarchy) return go;
             return null;
         }
     }

@@ -11,9 +11,7 @@ namespace UnityEngine
         [NonSerialized] internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
         [NonSerialized] internal readonly List<PendingInvoke> m_Invokes = new List<PendingInvoke>();
 
-        internal sealed class PendingInvoke { public string method; public double time; public float repeatRate; }
-
-        public bool useGUILayout { get; set; } = true;
+        internal sealed class PendingInvoke { public string method; public double time; }
 
         // Runs the routine at once up to its first yield. Refused (null) when the object is inactive, as in Unity.
         public Coroutine StartCoroutine(IEnumerator routine) => StartCoroutine(routine, null);
@@ -52,14 +50,8 @@ namespace UnityEngine
         public void StopAllCoroutines() { foreach (Coroutine c in m_Coroutines.ToArray()) c.Stop(); }
 
         // Invoke calls run in the frame's coroutine step once their time is reached.
-        public void Invoke(string methodName, float time) => m_Invokes.Add(new PendingInvoke { method = methodName, time = Time.timeAsDouble + time, repeatRate = -1f });
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => m_Invokes.Add(new PendingInvoke { method = methodName, time = Time.timeAsDouble + time, repeatRate = repeatRate });
+        public void Invoke(string methodName, float time) => m_Invokes.Add(new PendingInvoke { method = methodName, time = Time.timeAsDouble + time });
         public void CancelInvoke() => m_Invokes.Clear();
-        public void CancelInvoke(string methodName) => m_Invokes.RemoveAll(i => i.method == methodName);
-        public bool IsInvoking() => m_Invokes.Count > 0;
-        public bool IsInvoking(string methodName) => m_Invokes.Exists(i => i.method == methodName);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object
@@ -84,15 +76,9 @@ namespace UnityEngine
         }
     }
 
-    // The host calls these on a state change, as Unity's animator does.
+    // The host calls this on a state change, as Unity's animator does.
     public abstract class StateMachineBehaviour : ScriptableObject
     {
-        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
-        public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
     }
 }

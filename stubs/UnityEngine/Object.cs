@@ -13,7 +13,6 @@ namespace UnityEngine
         [NonSerialized] string m_Name = "";
 
         public virtual string name { get => m_Name; set => m_Name = value; }
-        public int GetInstanceID() => m_InstanceID;
 
         // Alive as Unity sees it: not yet destroyed (a pending Destroy takes effect at the end of the frame).
         static bool IsAlive(Object o) => !o.m_Destroyed;
@@ -49,7 +48,6 @@ namespace UnityEngine
             if ((object)obj == null || obj.m_Destroyed) return;
             EngineHost.DestroyNow(obj);
         }
-        public static void DontDestroyOnLoad(Object target) { if (target is GameObject go) go.m_DontDestroyOnLoad = true; else if (target is Component c) c.gameObject.m_DontDestroyOnLoad = true; }
 
         public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null, null);
         public static Object Instantiate(Object original, Transform parent) => Instantiate(original, parent, false);

@@ -23,7 +23,6 @@ namespace UnityEngine
             }
         }
         public byte[] bytes => (byte[])m_Bytes.Clone();
-        public long dataSize => m_Bytes.Length;
         public override string ToString() => text;
     }
 
@@ -31,8 +30,8 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, Object> s_Loaded = new Dictionary<string, Object>();
 
-        // Load(path): the asset registered under path by the host (Register), else a TextAsset of the file
-        // Resources/<path>.<any extension> beside the program, else null. The same path answers the same object.
+        // Load(path): a TextAsset of the file Resources/<path>.<any extension> beside the program, else null.
+        // The same path answers the same object.
         public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type systemTypeInstance)
@@ -45,24 +44,6 @@ namespace UnityEngine
             }
             return asset != null && systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
         }
-
-        public static T[] LoadAll<T>(string path) where T : Object
-        {
-            path = path.Replace('\\', '/').Trim('/');
-            var list = new List<T>();
-            string dir = Path.Combine(AppContext.BaseDirectory, "Resources", path);
-            if (Directory.Exists(dir))
-                foreach (string file in Directory.GetFiles(dir))
-                    if (!file.EndsWith(".meta") && Load<T>(path + "/" + Path.GetFileNameWithoutExtension(file)) is T t) list.Add(t);
-            foreach (KeyValuePair<string, Object> p in s_Loaded)
-                if (p.Key.StartsWith(path + "/") && p.Value is T t && !list.Contains(t)) list.Add(t);
-            return list.ToArray();
-        }
-
-        public static void UnloadAsset(Object assetToUnload) { }
-
-        // Host part: makes an asset (a ScriptableObject, a material ...) loadable under path, as a scene's Resources folder would.
-        public static void Register(string path, Object asset) => s_Loaded[path.Replace('\\', '/').Trim('/')] = asset;
 
         static Object LoadFile(string path)
         {

@@ -1,7 +1,6 @@
-// Stand-in for UnityEngine's Time, Random, Debug, LayerMask and Application: clocks, seeded random numbers, console log, layer table.
+// Stand-in for UnityEngine's Time, Random, Debug and LayerMask: clocks, seeded random numbers, console log, layer table.
 using System;
 using System.Collections.Generic;
-using System.IO;
 
 namespace UnityEngine
 {
@@ -9,36 +8,30 @@ namespace UnityEngine
     public static class Time
     {
         static float s_DeltaTime;
-        static double s_Time, s_UnscaledTime, s_RealTime;
+        static double s_Time, s_RealTime;
         internal static bool s_InFixedStep;
 
         // Kept as doubles and read as floats, as Unity does, so many small steps add up exactly.
         public static float time => (float)s_Time;
         public static double timeAsDouble => s_Time;
-        public static float unscaledTime => (float)s_UnscaledTime;
         public static float deltaTime => s_InFixedStep ? fixedDeltaTime : s_DeltaTime;
-        public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedTime => time;
         public static float realtimeSinceStartup => (float)s_RealTime;
-        public static double realtimeSinceStartupAsDouble => s_RealTime;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt;
             s_DeltaTime = dt * timeScale;
             s_Time += s_DeltaTime;
-            s_UnscaledTime += dt;
             s_RealTime += dt;
         }
 
         internal static void Reset()
         {
-            s_Time = s_UnscaledTime = s_RealTime = 0.0;
-            s_DeltaTime = unscaledDeltaTime = 0f;
+            s_Time = s_RealTime = 0.0;
+            s_DeltaTime = 0f;
             fixedDeltaTime = 0.02f;
             timeScale = 1f;
             frameCount = 0;
@@ -71,14 +64,8 @@ namespace UnityEngine
     {
         public static void Log(object message) => Write(LogType.Log, message, null);
         public static void Log(object message, Object context) => Write(LogType.Log, message, context);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args), null);
-        public static void LogWarning(object message) => Write(LogType.Warning, message, null);
-        public static void LogWarning(object message, Object context) => Write(LogType.Warning, message, context);
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args), null);
         public static void LogError(object message) => Write(LogType.Error, message, null);
         public static void LogError(object message, Object context) => Write(LogType.Error, message, context);
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args), null);
-        public static void LogException(Exception exception) => Write(LogType.Exception, exception, null);
         public static void LogException(Exception exception, Object context) => Write(LogType.Exception, exception, context);
         public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed", null); }
         public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message, null); }
@@ -110,30 +97,5 @@ namespace UnityEngine
             foreach (KeyValuePair<int, string> p in s_Layers) if (p.Value == layerName) return p.Key;
             return -1;
         }
-        public static string LayerToName(int layer) => s_Layers.TryGetValue(layer, out string n) ? n : "";
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) mask |= 1 << l; }
-            return mask;
-        }
-    }
-
-    public static class Application
-    {
-        // A folder beside the program, created on first use.
-        public static string persistentDataPath
-        {
-            get
-            {
-                string path = Path.Combine(AppContext.BaseDirectory, "PersistentData");
-                Directory.CreateDirectory(path);
-                return path;
-            }
-        }
-        public static string dataPath => AppContext.BaseDirectory;
-        public static bool isPlaying => true;
-        public static bool isEditor => false;
-        public static void Quit() { }
     }
 }

@@ -1,21 +1,16 @@
 // Stand-in for UnityEngine's Transform: hierarchy and TRS math (world = parent * local), Unity conventions.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World = 0, Self = 1 }
-
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NonSerialized] internal Transform m_Parent;
         [NonSerialized] internal readonly List<Transform> m_Children = new List<Transform>();
         internal Vector3 m_LocalPosition = Vector3.zero;
         internal Quaternion m_LocalRotation = Quaternion.identity;
         internal Vector3 m_LocalScale = Vector3.one;
-
-        public bool hasChanged { get; set; }
 
         public Transform parent
         {
@@ -25,7 +20,6 @@ namespace UnityEngine
         public Transform root { get { Transform t = this; while (t.m_Parent != null) t = t.m_Parent; return t; } }
         public int childCount => m_Children.Count;
         public Transform GetChild(int index) => m_Children[index];
-        public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
         public bool IsChildOf(Transform parent) { for (Transform t = this; t != null; t = t.m_Parent) if (t == parent) return true; return false; }
 
         // Find a child by name, or by a path "a/b/c" below this transform.
@@ -63,12 +57,11 @@ namespace UnityEngine
             bool nowActive = m_GameObject.activeInHierarchy;
             if (nowActive && !wasActive) EngineHost.Activate(m_GameObject);
             else if (wasActive && !nowActive) EngineHost.Deactivate(m_GameObject);
-            hasChanged = true;
         }
         static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
-        public Vector3 localPosition { get => m_LocalPosition; set { if (Invalid(value.x + value.y + value.z, "position", value)) return; m_LocalPosition = value; hasChanged = true; } }
-        public Quaternion localRotation { get => m_LocalRotation; set { if (Invalid(value.x + value.y + value.z + value.w, "rotation", value)) return; m_LocalRotation = Quaternion.Normalize(value); hasChanged = true; } }
+        public Vector3 localPosition { get => m_LocalPosition; set { if (Invalid(value.x + value.y + value.z, "position", value)) return; m_LocalPosition = value; } }
+        public Quaternion localRotation { get => m_LocalRotation; set { if (Invalid(value.x + value.y + value.z + value.w, "rotation", value)) return; m_LocalRotation = Quaternion.Normalize(value); } }
         // As Unity: a NaN or infinite value is refused with an error and the old one stays.
         bool Invalid(float sum, string what, object value)
         {
@@ -76,8 +69,7 @@ namespace UnityEngine
             Debug.LogError("transform." + what + " assign attempt for '" + name + "' is not valid. Input " + what + " is " + value + ".", this);
             return true;
         }
-        public Vector3 localScale { get => m_LocalScale; set { m_LocalScale = value; hasChanged = true; } }
-        public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
+        public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
 
         public Vector3 position
         {
@@ -108,24 +100,6 @@ namespace UnityEngine
             if (m_Parent != null) p = m_Parent.InverseTransformPoint(p);
             Vector3 v = Quaternion.Inverse(m_LocalRotation) * (p - m_LocalPosition);
             return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
-        }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            Quaternion q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) localRotation = m_LocalRotation * q;
-            else rotation = q * rotation;
-        }
-
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 d = worldPosition - position;
-            if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp);
         }
     }
 }
