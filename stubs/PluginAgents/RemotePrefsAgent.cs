@@ -8,8 +8,8 @@ namespace PluginAgents
 {
     public static class RemotePrefsAgent
     {
-        /// <summary>The file the prefs are kept in; a host may point it elsewhere.</summary>
-        public static string FilePath = Path.Combine(AppContext.BaseDirectory, "remoteprefs.txt");
+        /// <summary>The file the prefs are kept in.</summary>
+        private static readonly string FilePath = Path.Combine(AppContext.BaseDirectory, "remoteprefs.txt");
 
         private static Dictionary<string, string> values;
 

@@ -12,14 +12,10 @@ namespace UnityEngine.AI
         Vector3 m_Velocity;
 
         public float speed { get; set; } = 3.5f;
-        public float stoppingDistance { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
         public int avoidancePriority { get; set; } = 50;
-        public bool updatePosition { get; set; } = true;
-        public bool updateRotation { get; set; } = true;
         public bool isStopped { get; set; }
-        public bool isOnNavMesh => enabled && gameObject.activeInHierarchy;
 
         public Vector3 destination
         {
@@ -28,7 +24,7 @@ namespace UnityEngine.AI
         }
         public bool SetDestination(Vector3 target)
         {
-            if (!isOnNavMesh)
+            if (!enabled || !gameObject.activeInHierarchy)
             {
                 Debug.LogError("\"SetDestination\" can only be called on an active agent that has been placed on a NavMesh.", this);
                 return false;
@@ -53,13 +49,13 @@ namespace UnityEngine.AI
             if (isStopped || !m_HasPath) { m_Velocity = Vector3.zero; return; }
             Vector3 pos = transform.position, to = m_Destination - pos;
             float dist = to.magnitude;
-            if (dist <= Mathf.Max(stoppingDistance, 1e-4f)) { m_Velocity = Vector3.zero; return; }
+            if (dist <= 1e-4f) { m_Velocity = Vector3.zero; return; }
             Vector3 dir = to / dist;
             m_Velocity = dir * speed;
             float step = speed * Time.deltaTime;
-            if (updatePosition) transform.position = step >= dist ? m_Destination : pos + dir * step;
+            transform.position = step >= dist ? m_Destination : pos + dir * step;
             Vector3 flat = new Vector3(dir.x, 0f, dir.z);
-            if (updateRotation && flat.sqrMagnitude > 1e-8f) transform.rotation = Quaternion.LookRotation(flat);
+            if (flat.sqrMagnitude > 1e-8f) transform.rotation = Quaternion.LookRotation(flat);
         }
     }
 

@@ -40,7 +40,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>(bool includeInactive) => m_GameObject.GetComponentInParent<T>(includeInactive);
         public Component GetComponentInParent(Type type) => m_GameObject.GetComponentInParent(type);
 
-        public void SendMessage(string methodName) => m_GameObject.SendMessage(methodName);
         public void SendMessage(string methodName, object value) => m_GameObject.SendMessage(methodName, value);
     }
 

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 
 namespace UnityEngine
 {
@@ -18,12 +17,10 @@ namespace UnityEngine
 
         // Exceptions thrown by script messages and coroutines: logged and kept, as Unity logs them and goes on.
         public static readonly List<Exception> Exceptions = new List<Exception>();
-        // When true, a script exception is rethrown to the caller of RunFrame / AddComponent / SendMessage instead.
-        public static bool RethrowExceptions;
 
         // ---- frames ----
 
-        // One frame: Starts, FixedUpdate (once), Update, agents, Invoke and coroutines, OnAnimatorIK,
+        // One frame: Starts, FixedUpdate (once), Update, agents, coroutines, OnAnimatorIK,
         // LateUpdate, WaitForEndOfFrame coroutines, then the Destroys that are due.
         public static void RunFrame(float deltaTime)
         {
@@ -51,11 +48,8 @@ namespace UnityEngine
                         if (!(c is MonoBehaviour) && !c.m_Destroyed && c.IsEnabledForMessages && go.activeInHierarchy) c.EngineUpdate();
                 }
                 foreach (MonoBehaviour mb in Behaviours(true))
-                {
-                    RunInvokes(mb);
                     foreach (Coroutine c in mb.m_Coroutines.ToArray())
                         if (c.Ready(false) && IsLive(mb)) c.Step();
-                }
                 foreach (GameObject go in Snapshot())
                 {
                     if (!go.activeInHierarchy) continue;
@@ -95,23 +89,10 @@ namespace UnityEngine
             return list;
         }
 
-        static void RunInvokes(MonoBehaviour mb)
-        {
-            foreach (MonoBehaviour.PendingInvoke inv in mb.m_Invokes.ToArray())
-            {
-                if (Time.timeAsDouble < inv.time || !IsLive(mb)) continue;
-                mb.m_Invokes.Remove(inv);
-                if (!CallMessage(mb, inv.method)) Debug.LogError("Trying to Invoke method: " + mb.GetType().Name + "." + inv.method + " couldn't be called.", mb);
-            }
-        }
-
         // ---- scene registry ----
 
         internal static void Register(GameObject go) => s_Objects.Add(go);
         internal static List<GameObject> Snapshot() => new List<GameObject>(s_Objects);
-
-        // Every live GameObject, scene roots and children, in creation order.
-        public static List<GameObject> AllGameObjects() => Snapshot();
 
         internal static List<Object> FindAll(Type type, bool includeInactive)
         {
@@ -260,7 +241,6 @@ namespace UnityEngine
         {
             Exceptions.Add(e);
             Debug.LogException(e, context);
-            if (RethrowExceptions) ExceptionDispatchInfo.Capture(e).Throw();
         }
 
         // ---- destroy ----
@@ -308,7 +288,6 @@ namespace UnityEngine
                     if (c is MonoBehaviour mb)
                     {
                         mb.StopAllCoroutines();
-                        mb.CancelInvoke();
                         if (mb.m_Awoken && !mb.m_Destroyed) CallMessage(mb, "OnDestroy");
                     }
             go.m_Transform.m_Parent?.m_Children.Remove(go.m_Transform);
@@ -333,7 +312,6 @@ namespace UnityEngine
             if (c is MonoBehaviour mb)
             {
                 mb.StopAllCoroutines();
-                mb.CancelInvoke();
                 if (mb.m_Awoken) CallMessage(mb, "OnDestroy");
             }
             c.m_GameObject?.m_Components.Remove(c);
@@ -346,14 +324,8 @@ namespace UnityEngine
         // RenderSettings, Resources, the scene name and the other static registries, so each test starts clean.
         public static void Clear()
         {
-            bool rethrow = RethrowExceptions;
-            RethrowExceptions = false;
-            try
-            {
-                foreach (GameObject go in Snapshot())
-                    if (!go.m_Destroyed && go.m_Transform.m_Parent == null) DestroyNow(go);
-            }
-            finally { RethrowExceptions = rethrow; }
+            foreach (GameObject go in Snapshot())
+                if (!go.m_Destroyed && go.m_Transform.m_Parent == null) DestroyNow(go);
             s_Objects.Clear();
             s_PendingDestroys.Clear();
             s_EndOfFramePass = 0;
@@ -364,6 +336,7 @@ namespace UnityEngine
             RenderSettings.Reset();
             Resources.Reset();
             SceneManagement.SceneManager.Reset();
+            SystemInfo.Reset();
         }
     }
 

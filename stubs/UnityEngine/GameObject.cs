@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's GameObject: name, layer, active state, components, Find and SendMessage.
+// Stand-in for UnityEngine's GameObject: name, layer, active state, components and SendMessage.
 using System;
 using System.Collections.Generic;
 
@@ -125,22 +125,11 @@ namespace UnityEngine
         }
 
         // Calls the named method (any access, 0 or 1 parameter) on every MonoBehaviour of this object.
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        public void SendMessage(string methodName, object value)
         {
             CheckAlive();
-            if (!EngineHost.SendMessageTo(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
+            if (!EngineHost.SendMessageTo(this, methodName, value))
                 Debug.LogError("SendMessage " + methodName + " has no receiver!", this);
         }
-        // Find sees active objects only.
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject go in EngineHost.AllGameObjects())
-                if (go.name == name && go.activeInHierarchy) return go;
-            return null;
-        }
     }
-
-    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's MonoBehaviour, ScriptableObject and StateMachineBehaviour: script bases with coroutines and Invoke.
+// Stand-in for UnityEngine's MonoBehaviour, ScriptableObject and StateMachineBehaviour: script bases with coroutines.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,14 +9,10 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         [NonSerialized] internal readonly List<Coroutine> m_Coroutines = new List<Coroutine>();
-        [NonSerialized] internal readonly List<PendingInvoke> m_Invokes = new List<PendingInvoke>();
-
-        internal sealed class PendingInvoke { public string method; public double time; }
 
         // Runs the routine at once up to its first yield. Refused (null) when the object is inactive, as in Unity.
         public Coroutine StartCoroutine(IEnumerator routine) => StartCoroutine(routine, null);
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
-        public Coroutine StartCoroutine(string methodName, object value)
+        public Coroutine StartCoroutine(string methodName)
         {
             MethodInfo m = EngineHost.FindMessage(GetType(), methodName);
             if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
@@ -25,7 +21,7 @@ namespace UnityEngine
                 return null;
             }
             if (!CanStartCoroutine()) return null;
-            var routine = (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value });
+            var routine = (IEnumerator)m.Invoke(this, new object[m.GetParameters().Length]);
             return StartCoroutine(routine, methodName);
         }
         Coroutine StartCoroutine(IEnumerator routine, string methodName)
@@ -45,13 +41,8 @@ namespace UnityEngine
         }
 
         public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in m_Coroutines.ToArray()) if (c.m_Routine == routine) c.Stop(); }
-        public void StopCoroutine(Coroutine routine) { if (routine != null && routine.m_Owner == this) routine.Stop(); }
         public void StopCoroutine(string methodName) { foreach (Coroutine c in m_Coroutines.ToArray()) if (c.m_MethodName == methodName) c.Stop(); }
         public void StopAllCoroutines() { foreach (Coroutine c in m_Coroutines.ToArray()) c.Stop(); }
-
-        // Invoke calls run in the frame's coroutine step once their time is reached.
-        public void Invoke(string methodName, float time) => m_Invokes.Add(new PendingInvoke { method = methodName, time = Time.timeAsDouble + time });
-        public void CancelInvoke() => m_Invokes.Clear();
     }
 
     public class ScriptableObject : Object

@@ -1,8 +1,6 @@
 // Stand-in for UnityEngine's physics components (Collider, Rigidbody, WheelCollider, Collision ...): kept values, no simulation.
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-
     public class Collider : Component
     {
         bool m_Enabled = true;
@@ -61,30 +59,18 @@ namespace UnityEngine
         }
     }
 
-    // Velocity changes by AddForce; nothing integrates the position (no simulation).
+    // Velocity changes by AddForceAtPosition; nothing integrates the position (no simulation).
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
         public Vector3 angularVelocity { get; set; }
         public float mass { get; set; } = 1f;
         public float drag { get; set; }
-        public bool isKinematic { get; set; }
         public Vector3 position { get => transform.position; set => transform.position = value; }
         public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
 
-        public void AddForce(Vector3 force, ForceMode mode)
-        {
-            if (isKinematic) return;
-            switch (mode)
-            {
-                case ForceMode.Force: velocity += force / mass * Time.fixedDeltaTime; break;
-                case ForceMode.Acceleration: velocity += force * Time.fixedDeltaTime; break;
-                case ForceMode.Impulse: velocity += force / mass; break;
-                case ForceMode.VelocityChange: velocity += force; break;
-            }
-        }
-        // The linear part only; the torque of an off-centre force is not simulated.
-        public void AddForceAtPosition(Vector3 force, Vector3 position) => AddForce(force, ForceMode.Force);
+        // The linear part only, over the fixed step; the torque of an off-centre force is not simulated.
+        public void AddForceAtPosition(Vector3 force, Vector3 position) => velocity += force / mass * Time.fixedDeltaTime;
     }
 
     // What the physics engine would pass to OnCollisionEnter; the host builds it.

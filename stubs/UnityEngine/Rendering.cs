@@ -58,6 +58,8 @@ namespace UnityEngine
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         // What the camera would report; the host sets it.
         public bool isVisible { get; set; }
+        // Set by StaticBatchingUtility.Combine.
+        public bool isPartOfStaticBatch { get; internal set; }
         internal override bool IsEnabledForMessages => m_Enabled;
 
         public Material sharedMaterial
@@ -140,8 +142,11 @@ namespace UnityEngine
 
     public static class StaticBatchingUtility
     {
-        // Batching changes nothing a script reads.
-        public static void Combine(GameObject staticBatchRoot) { }
+        // No meshes are merged: the renderers under the root only become part of a static batch.
+        public static void Combine(GameObject staticBatchRoot)
+        {
+            foreach (Renderer renderer in staticBatchRoot.GetComponentsInChildren<Renderer>(true)) renderer.isPartOfStaticBatch = true;
+        }
     }
 
     // Play / Stop state only; no particles are simulated.

@@ -15,6 +15,7 @@ namespace UnityEngine
         public static float time => (float)s_Time;
         public static double timeAsDouble => s_Time;
         public static float deltaTime => s_InFixedStep ? fixedDeltaTime : s_DeltaTime;
+        public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float realtimeSinceStartup => (float)s_RealTime;
         public static float timeScale { get; set; } = 1f;
@@ -23,6 +24,7 @@ namespace UnityEngine
         internal static void Advance(float dt)
         {
             frameCount++;
+            unscaledDeltaTime = dt;
             s_DeltaTime = dt * timeScale;
             s_Time += s_DeltaTime;
             s_RealTime += dt;
@@ -31,7 +33,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             s_Time = s_RealTime = 0.0;
-            s_DeltaTime = 0f;
+            s_DeltaTime = unscaledDeltaTime = 0f;
             fixedDeltaTime = 0.02f;
             timeScale = 1f;
             frameCount = 0;
