@@ -24,8 +24,7 @@ public class PedestrianTests : SceneTest, IDisposable
     {
         game = NewGameManager();
         new GameObject("Recorder").AddComponent<GameStateRecorder>();
-        SystemInfo.SetReportForTest(processors, 16384);
-        new GameObject("Device").AddComponent<DevicePerformance>();
+        NewDevice(processors);
         new GameObject("Car").AddComponent<Car>();
         routes = new GameObject("Routes").AddComponent<TrafficRouteContainer>();
         GameObject prefab = new GameObject("Pedestrian");

@@ -51,6 +51,13 @@ public abstract class SceneTest
         return new GameObject("GameManager").AddComponent<GameManager>();
     }
 
+    /// <summary>DevicePerformance on a device that reports that many processors and ample memory.</summary>
+    protected static void NewDevice(int processors)
+    {
+        SystemInfo.SetReportForTest(processors, 16384);
+        new GameObject("Device").AddComponent<ParkingGame.Performance.DevicePerformance>();
+    }
+
     /// <summary>A collider on the Vehicle layer, as the player's car carries.</summary>
     protected static BoxCollider VehicleCollider(string name = "VehicleCollider")
     {

@@ -192,8 +192,7 @@ public class VehiclesSceneryTests : SceneTest
     [Fact]
     public void Job30_PostEffectsOfTheDeviceClassOrFasterAreDestroyedAtStart()
     {
-        SystemInfo.SetReportForTest(2, 16384); // a Low device
-        new GameObject("Device").AddComponent<DevicePerformance>();
+        NewDevice(2); // a Low device
         GameObject camera = new GameObject("Camera");
         MonoBehaviour[] effects = { camera.AddComponent<SoundController>(), camera.AddComponent<SoundController>(), camera.AddComponent<SoundController>() };
         PostEffectsPerformanceHandler handler = camera.AddComponent<PostEffectsPerformanceHandler>();
@@ -224,8 +223,7 @@ public class VehiclesSceneryTests : SceneTest
     [Fact]
     public void Job31_WaterFollowsTheDeviceClassWhenItInitialisesAndChanges()
     {
-        SystemInfo.SetReportForTest(6, 16384); // a High device
-        new GameObject("Device").AddComponent<DevicePerformance>();
+        NewDevice(6); // a High device
         Water water = NewWater();
         Frames(1);
         Assert.Equal(Water.WaterMode.Reflective, water.waterMode);
@@ -238,8 +236,7 @@ public class VehiclesSceneryTests : SceneTest
     [Fact]
     public void WaterKeepsItsSettingsWhenNoEntryMatchesTheClass()
     {
-        SystemInfo.SetReportForTest(8, 16384); // a VeryHigh device
-        new GameObject("Device").AddComponent<DevicePerformance>();
+        NewDevice(8); // a VeryHigh device
         Water water = NewWater();
         Frames(1);
         Assert.Equal(Water.WaterMode.Refractive, water.waterMode);
