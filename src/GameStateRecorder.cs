@@ -28,6 +28,9 @@ public class GameStateRecorder : MonoBehaviour
     public float rewindSpeed = 1f;
 
     private List<IObjectStateRecorder> recorders = new List<IObjectStateRecorder>();
+    /// <summary>
+    /// The oldest time the recorders still hold: it only moves later, until a restart.
+    /// </summary>
     private float oldestTime;
 
     /// <summary>
@@ -79,7 +82,7 @@ public class GameStateRecorder : MonoBehaviour
     {
         State = RecorderState.Rewinding;
         float rewindTime = GameManager.Instance.ElapsedTime;
-        oldestTime = Mathf.Max(0f, rewindTime - bufferLengthSeconds);
+        oldestTime = Mathf.Max(oldestTime, rewindTime - bufferLengthSeconds);
         for (int i = 0; i < recorders.Count; i++)
         {
             recorders[i].StartRewind(rewindTime);
@@ -125,6 +128,7 @@ public class GameStateRecorder : MonoBehaviour
     /// </summary>
     private void HandleGameRestart()
     {
+        oldestTime = 0f;
         for (int i = 0; i < recorders.Count; i++)
         {
             recorders[i].Reset();

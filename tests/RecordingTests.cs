@@ -264,6 +264,12 @@ public class RecordingTests : SceneTest
         Frames(50);
         recorder.StopRewind();
         Assert.Equal(1.5f, game.ElapsedTime, 0.001f);
+
+        // The records before 1.5 s are gone: a later rewind stops there too.
+        Run(1.7f, t => MoveCar(car, t));
+        Rewind(1f);
+        Assert.Equal(1.5f, game.ElapsedTime, 0.001f);
+        Assert.Equal(15f, car.transform.position.x, 0.01f);
     }
 
     [Fact]

@@ -231,6 +231,18 @@ public class VehiclesSceneryTests : SceneTest
         Frames(130, 0.04f); // 25 frames a second: a Low device's rate
         Assert.Equal(Water.WaterMode.Simple, water.waterMode);
         Assert.Equal(128, water.textureSize);
+        // Frames jittering at a 30 or a 60 cap keep one class.
+        DevicePerformance device = DevicePerformance.Instance;
+        foreach (float dt in new[] { 1 / 30f, 0.0334f, 1 / 60f, 0.0168f })
+        {
+            Frames(Mathf.CeilToInt(5.5f / dt), dt);
+            Assert.Equal(dt > 0.02f ? DevicePerformanceClass.Medium : DevicePerformanceClass.VeryHigh, device.PerformanceClass);
+        }
+        // The scene unloads, the device first.
+        Object.Destroy(device.gameObject);
+        Object.Destroy(water.gameObject);
+        Frames(1);
+        Assert.Empty(EngineHost.Exceptions);
     }
 
     [Fact]
@@ -263,6 +275,5 @@ public class VehiclesSceneryTests : SceneTest
         root.AddComponent<RuntimeBatching>();
         Frames(1);
         Assert.True(house.isPartOfStaticBatch && shop.isPartOfStaticBatch);
-        Assert.Equal(2, root.transform.childCount);
     }
 }

@@ -12,8 +12,6 @@ namespace UnityEngine.AI
         Vector3 m_Velocity;
 
         public float speed { get; set; } = 3.5f;
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
         public int avoidancePriority { get; set; } = 50;
         public bool isStopped { get; set; }
 
@@ -40,9 +38,6 @@ namespace UnityEngine.AI
             get => enabled && !isStopped && m_HasPath && gameObject.activeInHierarchy ? m_Velocity : Vector3.zero;
             set => m_Velocity = value;
         }
-
-        public void Move(Vector3 offset) => transform.position += offset;
-        public void Stop() => isStopped = true;
 
         internal override void EngineUpdate()
         {

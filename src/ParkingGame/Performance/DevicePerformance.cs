@@ -15,11 +15,13 @@ namespace ParkingGame.Performance
         private const float MeasureSeconds = 5f;
 
         /// <summary>
-        /// Least processors, memory (MB) and average frame rate of each class, slowest first.
+        /// Least processors, memory (MB) and average frame rate of each class, slowest first. Memory
+        /// sits a little below the sizes devices are sold with, as they report somewhat less; no
+        /// frame rate sits near the common 30 and 60 caps.
         /// </summary>
         private static readonly int[] MinProcessors = { 0, 2, 4, 6, 8 };
-        private static readonly int[] MinMemory = { 0, 2048, 3072, 4096, 6144 };
-        private static readonly float[] MinFrameRate = { 0f, 20f, 30f, 45f, 55f };
+        private static readonly int[] MinMemory = { 0, 1800, 2700, 3600, 5400 };
+        private static readonly float[] MinFrameRate = { 0f, 20f, 26f, 40f, 50f };
 
         /// <summary>
         /// The last one woken.
@@ -49,14 +51,6 @@ namespace ParkingGame.Performance
             int byProcessors = Array.FindLastIndex(MinProcessors, count => SystemInfo.processorCount >= count);
             int byMemory = Array.FindLastIndex(MinMemory, size => SystemInfo.systemMemorySize >= size);
             SetPerformanceClass((DevicePerformanceClass)Math.Min(byProcessors, byMemory));
-        }
-
-        private void OnDestroy()
-        {
-            if (Instance == this)
-            {
-                Instance = null;
-            }
         }
 
         private void Update()
