@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using CyroRex;
 using DataManagement;
 using Levels;
@@ -63,10 +65,13 @@ public class GameFlowTests : SceneTest
             .LoadData<Dictionary<string, Dictionary<object, object>>>("Levels/dataLevel");
         Assert.Equal(1.5f, (float)level["Ghost"]["delayStart"]);
 
+        // A first run: no prefs saved yet, so a missing key gives the default.
+        File.Delete(Path.Combine(AppContext.BaseDirectory, "remoteprefs.txt"));
+        PluginAgents.RemotePrefsAgent.Reload();
         DocsDataManager docs = new DocsDataManager();
+        Assert.Null(docs.LoadData<int[]>("save/progress"));
         docs.SaveData("save/progress", new int[] { 3, 1 });
         PluginAgents.RemotePrefsAgent.Reload();
         Assert.Equal(new int[] { 3, 1 }, new DocsDataManager().LoadData<int[]>("save/progress"));
-        Assert.Null(docs.LoadData<int[]>("save/missing"));
     }
 }

@@ -62,8 +62,10 @@ public class LevelElementsTests : SceneTest, IDisposable
         Assert.Equal(6, sphere.radius);
         Near(new Vector3(1, 2, 3), sphere.center);
         go.SendMessage("OnTriggerEnter", VehicleCollider());
+        Frames(2);
         gm.RestartGame();
         Assert.False(animator.GetBool("Triggered"));
+        Assert.Equal(0, gm.ElapsedTime);
     }
 
     /// <summary>A wall whose animation type is set before it wakes, as a scene sets it.</summary>
@@ -129,6 +131,7 @@ public class LevelElementsTests : SceneTest, IDisposable
     [Fact]
     public void Job3_HintShownOnceUntilRearmed()
     {
+        GameManager gm = NewGameManager();
         (HintsTrigger trigger, GameObject hint) = NewHint();
         BoxCollider car = VehicleCollider();
         trigger.SendMessage("OnTriggerEnter", car);
@@ -137,11 +140,7 @@ public class LevelElementsTests : SceneTest, IDisposable
         trigger.SendMessage("OnTriggerEnter", car);
         Assert.False(hint.activeSelf);
 
-        trigger.ResetObjectState();
-        trigger.SendMessage("OnTriggerEnter", car);
-        Assert.True(hint.activeSelf);
-        hint.SetActive(false);
-        trigger.LoadElementParameters(trigger.SaveElementParameters());
+        gm.RestartGame();
         trigger.SendMessage("OnTriggerEnter", car);
         Assert.True(hint.activeSelf);
     }
@@ -278,15 +277,20 @@ public class LevelElementsTests : SceneTest, IDisposable
         int started = 0, finished = 0;
         gm.EndGameAnimationStarted += () => started++;
         gm.GameFinished += () => finished++;
-        point.SendMessage("OnTriggerEnter", VehicleCollider());
+        BoxCollider collider = VehicleCollider();
+        point.SendMessage("OnTriggerEnter", collider);
         vehicle.Velocity = 5; // as fast as maxRequiredSpeed: not slow enough
         Frames(2);
         Assert.Equal(0, finished);
-        gm.RestartGame(); // the vehicle is no longer counted inside
+        point.SendMessage("OnTriggerExit", collider);
         vehicle.Velocity = 2;
         Frames(2);
+        Assert.Equal(0, finished); // it has left
+        point.SendMessage("OnTriggerEnter", collider);
+        gm.RestartGame(); // the vehicle is no longer counted inside
+        Frames(2);
         Assert.Equal(0, finished);
-        point.SendMessage("OnTriggerEnter", VehicleCollider());
+        point.SendMessage("OnTriggerEnter", collider);
         Frames(2);
         Assert.Equal(1, started);
         Assert.Equal(1, finished);

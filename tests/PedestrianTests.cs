@@ -89,6 +89,12 @@ public class PedestrianTests : SceneTest, IDisposable
         Assert.DoesNotContain(crashed, manager.ActivePedestrians);
         Assert.False(crashed.gameObject.activeSelf);
         Assert.Equal(2, manager.ActivePedestrians.Count);
+        // The car drives off: the pedestrian now over 200 m away goes back, the nearer one stays.
+        PedestrianBehaviour far = manager.ActivePedestrians.OrderBy(p => p.PedestrianPosition.x).Last();
+        game.Vehicle.transform.position = far.PedestrianPosition - new Vector3(205, 0, 0);
+        Frames(2, 0.1f);
+        Assert.DoesNotContain(far, manager.ActivePedestrians);
+        Assert.Single(manager.ActivePedestrians);
 
         game.FinishGame();
         Assert.Empty(manager.ActivePedestrians);

@@ -86,21 +86,21 @@ public class RecordingTests : SceneTest
         Rigidbody body = car.GetComponent<Rigidbody>();
         Wheel wheel = car.GetComponent<Axles>().allWheels[0];
         Frames(1);
-        controller.steering = 0.5f;
         drivetrain.rpm = 3000;
         body.velocity = new Vector3(10, 0, 0);
         wheel.angularVelocity = 30;
         Action<float> pose = t =>
         {
             MoveCar(car, t);
-            // A wheel turn is taken from the record, not interpolated: it stays the same around the rewind time.
+            controller.steering = t < 1f ? t : -1;
+            // Between two records the wheel's place is interpolated, its turn is taken from the record: it stays the same around the rewind time.
+            wheel.model.transform.localPosition = new Vector3(1, t, 0);
             wheel.model.transform.localRotation = Quaternion.Euler(t < 1f ? 70 : 150, 0, 0);
         };
         Run(1f, pose);
         drivetrain.gear = 0;
         controller.inputTargetGear = 0;
         stick.DecreaseState();
-        controller.steering = -1;
         drivetrain.rpm = 1000;
         body.velocity = new Vector3(-5, 0, 0);
         wheel.angularVelocity = -10;
@@ -110,12 +110,13 @@ public class RecordingTests : SceneTest
 
         Assert.Equal(0.7f, game.ElapsedTime, 0.001f);
         Assert.Equal(7f, car.transform.position.x, 0.01f);
+        Assert.Equal(0.7f, wheel.model.transform.localPosition.y, 0.01f);
         Assert.True(Quaternion.Angle(Quaternion.Euler(70, 0, 0), wheel.model.transform.localRotation) < 0.1f);
         Assert.Equal(30, wheel.angularVelocity);
         Assert.Equal(10, body.velocity.x);
         Assert.Equal(10, car.Velocity);
         Assert.Equal(3000, drivetrain.rpm);
-        Assert.Equal(0.5f, controller.steering, 0.001f);
+        Assert.Equal(0.7f, controller.steering, 0.01f);
         Assert.Equal(2, drivetrain.gear);
         Assert.Equal(1, controller.inputTargetGear);
         Assert.Equal(1, stick.State);
@@ -270,30 +271,6 @@ public class RecordingTests : SceneTest
         Rewind(1f);
         Assert.Equal(1.5f, game.ElapsedTime, 0.001f);
         Assert.Equal(15f, car.transform.position.x, 0.01f);
-    }
-
-    [Fact]
-    public void SetFrameBetweenTwoRecordsInterpolates()
-    {
-        NewScene();
-        Car car = NewCar(0.5f);
-        Transform model = car.GetComponent<Axles>().allWheels[0].model.transform;
-        TouchScreenCarController controller = car.GetComponent<TouchScreenCarController>();
-        Frames(1);
-        Run(1.5f, t =>
-        {
-            MoveCar(car, t);
-            controller.steering = t;
-            model.localPosition = new Vector3(1, t, 0);
-        });
-
-        // Records were taken at 0.52 and 1.02; 0.76 lies about half way.
-        Rewind(0.74f);
-
-        Assert.Equal(7.6f, car.transform.position.x, 0.01f);
-        Assert.Equal(0.76f, controller.steering, 0.01f);
-        Assert.Equal(0.76f, model.localPosition.y, 0.01f);
-        Assert.Equal(1, model.localPosition.x);
     }
 
     [Fact]

@@ -149,7 +149,7 @@ public class WaypointsTests : SceneTest
     }
 
     [Fact]
-    public void BikeCheckpointCreatesSavedBikesAndAttachesThemUntilRestart()
+    public void BikeCheckpointCreatesSavedBikesAndAttachesThemUntilRestartOrFinish()
     {
         BicycleTrailer trailer = Trailer(2);
         BikeCheckpoint checkpoint = LoadBikeLevel();
@@ -164,7 +164,14 @@ public class WaypointsTests : SceneTest
             Assert.Same(trailer.attachingPoints[0], checkpoint.bikes[0].parent);
             Assert.Same(trailer.attachingPoints[1], checkpoint.bikes[1].parent);
 
-            game.RestartGame();
+            if (play == 0)
+            {
+                game.RestartGame();
+            }
+            else
+            {
+                game.FinishGame();
+            }
             Assert.Same(checkpoint.transform, checkpoint.bikes[1].parent);
             Near(new Vector3(2, 0, 5), checkpoint.bikes[1].position);
         }
@@ -264,11 +271,12 @@ public class WaypointsTests : SceneTest
     }
 
     [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void AfterTheLastWaypointTheArrowGoesToTheFinishOrToNothingWhenItIsHidden(bool hideFinish)
+    [InlineData(false, 1)]
+    [InlineData(true, 1)]
+    [InlineData(false, 0)]
+    public void AfterTheLastWaypointOrWithNoneTheArrowGoesToTheFinishOrToNothingWhenItIsHidden(bool hideFinish, int waypointCount)
     {
-        Waypoint last = Add<Waypoint>("WP0", new Vector3(10, 0, 0));
+        Waypoint last = waypointCount > 0 ? Add<Waypoint>("WP0", new Vector3(10, 0, 0)) : null;
         new GameObject("Finish").AddComponent<GameFinishMonitor>().transform.position = new Vector3(0, 0, -10);
         WaypointArrow arrows = Arrows();
         arrows.finishArrowColor = Color.red;
@@ -279,7 +287,10 @@ public class WaypointsTests : SceneTest
         }
         Load();
 
-        Visit(last);
+        if (last != null)
+        {
+            Visit(last);
+        }
         Frames(80);
         if (hideFinish)
         {
