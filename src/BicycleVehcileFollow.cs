@@ -67,9 +67,9 @@ public class BicycleVehcileFollow : MonoBehaviour
                 }
                 else
                 {
-                    // Unvisiting only puts the bike back under its checkpoint. Its position is
-                    // left unchanged.
-                    objectTransform.SetParent(parentCheckpoint.transform);
+                    // Unvisiting puts the bike back under its checkpoint and frees its trailer
+                    // point. Its position is left unchanged.
+                    BicycleTrailer.Instance.DetachBicycle(objectTransform, parentCheckpoint.transform);
                     isAttached = false;
                 }
             }

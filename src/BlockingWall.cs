@@ -44,6 +44,11 @@ public class BlockingWall : Obstacle
     /// animation, started by whichever wall wakes first.
     /// </summary>
     private static Dictionary<Material, System.Collections.IEnumerator> activeAnims;
+
+    /// <summary>
+    /// Whether this wall started the animation of its material, so only it can stop it.
+    /// </summary>
+    private bool startedAnimation;
     /// <summary>
     /// If <c>true</c> is deactivated, when waypoint becomes visited, otherwise activated.
     /// </summary>
@@ -185,6 +190,7 @@ public class BlockingWall : Obstacle
         {
             activeAnims.Add(mat, Animate(animType, mat));
             StartCoroutine(activeAnims[mat]);
+            startedAnimation = true;
         }
     }
 
@@ -193,9 +199,9 @@ public class BlockingWall : Obstacle
     /// </summary>
     private void StopAnimation()
     {
-        // Restores the texture scale and offset on the shared material, then drops it from the
-        // table so a later wall can start it again.
-        if (animType != AnimationType.None && activeAnims.ContainsKey(mat))
+        // The wall that started the animation restores the texture scale and offset on the shared
+        // material, then drops it from the table so a later wall can start it again.
+        if (startedAnimation && activeAnims.ContainsKey(mat))
         {
             mat.SetTextureScale("_MainTex", Vector2.one);
             mat.SetTextureOffset("_MainTex", Vector2.zero);

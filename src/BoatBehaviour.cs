@@ -128,10 +128,10 @@ public class BoatBehaviour : MonoBehaviour
     {
         Vector3 relativeDirection = transform.InverseTransformPoint(movementRoute[currentRouteIndex].position);
         
-        // relativeDirection.x / magnitude is the sine of the bearing to the node, so turning is
-        // fastest when the node is sideways. Example: a node straight to the right, 45 degrees and
-        // a 0.02 s step give a turn of 0.9 degrees.
-        float rotateAmount = (relativeDirection.x / relativeDirection.magnitude) * maxRotationAngle * Time.fixedDeltaTime;
+        // relativeDirection.normalized.x is the sine of the bearing to the node, so turning is
+        // fastest when the node is sideways, and zero on the node itself. Example: a node straight
+        // to the right, 45 degrees and a 0.02 s step give a turn of 0.9 degrees.
+        float rotateAmount = relativeDirection.normalized.x * maxRotationAngle * Time.fixedDeltaTime;
         
         transform.rotation *= Quaternion.AngleAxis(rotateAmount, transform.up);
 
@@ -141,9 +141,9 @@ public class BoatBehaviour : MonoBehaviour
         if (Vector3.Distance(transform.position, transform.TransformPoint(relativeDirection)) < 3f)
         {
             currentRouteIndex = (direction < 0 ? currentRouteIndex -= 1 : currentRouteIndex += 1) % movementRoute.Length;
-            // Reaching either end of the route places the boat on a new start node and makes it
-            // wait.
-            if (currentRouteIndex == 0 || currentRouteIndex == movementRoute.Length - 1)
+            // Passing either end of the route (the index wraps to 0 going forward, or drops to
+            // -1 going backward) places the boat on a new start node and makes it wait.
+            if (currentRouteIndex == (direction < 0 ? -1 : 0))
             {
                 WaitAndSetNewDirection();
             }

@@ -370,7 +370,7 @@ public class UnityBikeStateRecorder : IntervalFrameRecorder<UnityBikeStateRecord
         {
             // Reverse is set only for automatic drivetrains with auto reverse whose gear is at or
             // below the first reverse gear; in every other case it is cleared.
-            if (!controller.reverse && drivetrain.gear <= drivetrain.firstReverse && drivetrain.automatic && drivetrain.autoReverse)
+            if (drivetrain.gear <= drivetrain.firstReverse && drivetrain.automatic && drivetrain.autoReverse)
             {
                 controller.reverse = true;
             }

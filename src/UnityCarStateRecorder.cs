@@ -267,7 +267,7 @@ public class UnityCarStateRecorder : IntervalFrameRecorder<UnityCarStateRecord>
         {
             // Reverse is set only for automatic drivetrains with auto reverse at or below the
             // first reverse gear; otherwise it is cleared.
-            if (!controller.reverse && drivetrain.gear <= drivetrain.firstReverse && drivetrain.automatic && drivetrain.autoReverse)
+            if (drivetrain.gear <= drivetrain.firstReverse && drivetrain.automatic && drivetrain.autoReverse)
             {
                 controller.reverse = true;
             }

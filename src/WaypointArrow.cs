@@ -134,8 +134,8 @@ public class WaypointArrow : MonoBehaviour
             }
             else
             {
-                arrows[i].modelRenderer.transform.position = Vector3.zero;
-                arrows[i].modelRenderer.transform.rotation = Quaternion.identity;
+                arrows[i].modelRenderer.transform.localPosition = Vector3.zero;
+                arrows[i].modelRenderer.transform.localRotation = Quaternion.identity;
             }
         }
     }
@@ -206,6 +206,11 @@ public class WaypointArrow : MonoBehaviour
                     TryReuseArrow(points [i].transform.position, poiArrowColor);
                 }
             }
+        }
+        else
+        {
+            // Every old arrow is destroyed below, the waypoint arrow too.
+            waypointArrowIndex = -1;
         }
 
         // Removes the old arrows left unreused from the tail. With 3 old arrows and 1 reused,
@@ -287,9 +292,9 @@ public class WaypointArrow : MonoBehaviour
             {
                 if ((vehicle != null) && (carCameraTransform != null))
                 {
-                    // The lerp factor is fixedDeltaTime * arrowLerpSpeed per frame. With a 0.02
-                    // step and speed 5, each frame closes 10% of the remaining gap.
-                    float deltaTime = Time.fixedDeltaTime;
+                    // The lerp factor is deltaTime * arrowLerpSpeed per frame. With a 0.02 s
+                    // frame and speed 5, each frame closes 10% of the remaining gap.
+                    float deltaTime = Time.deltaTime;
 
                     Color color, lerpedColor;
 
@@ -313,9 +318,9 @@ public class WaypointArrow : MonoBehaviour
                             float distance = Vector3.Distance(arrows [i].targetPosition, vehicle.position);
                             color = arrows [i].arrowColor;
 
-                            // Inside fadeDistance the target alpha is 0, and the arrow fades out
-                            // over the next frames through the color lerp.
-                            if (distance < fadeDistance)
+                            // With fading on, inside fadeDistance the target alpha is 0, and the
+                            // arrow fades out over the next frames through the color lerp.
+                            if (fadeArrowBeforeTarget && distance < fadeDistance)
                             {
                                 color.a = 0;
                             }

@@ -164,7 +164,7 @@ public class LevelElementsTests : SceneTest, IDisposable
     [Fact]
     public void Job4_SignTextShowsWhileVehicleInsideAndKeepsParams()
     {
-        NewGameManager();
+        GameManager gm = NewGameManager();
         TextTrigger textTrigger = NewSign(out GameObject fontObject, out GameObject area);
         exSpriteFont font = textTrigger.font;
         fontObject.transform.position = new Vector3(1, 2, 3);
@@ -198,6 +198,14 @@ public class LevelElementsTests : SceneTest, IDisposable
         area.SendMessage("OnTriggerExit", wheel);
         Frames(3, 0.25f);
         Near(Vector3.zero, fontObject.transform.localScale);
+
+        // A restart with the car inside: its exit follows, and the next entry shows the text again.
+        area.SendMessage("OnTriggerEnter", body);
+        gm.RestartGame();
+        area.SendMessage("OnTriggerExit", body);
+        area.SendMessage("OnTriggerEnter", body);
+        Frames(3, 0.25f);
+        Near(new Vector3(2, 2, 2), fontObject.transform.localScale);
     }
 
     [Fact]

@@ -19,7 +19,7 @@ public class PedestrianTests : SceneTest, IDisposable
         Assert.Empty(EngineHost.Exceptions);
     }
 
-    /// <summary>Game manager, recorder, a device with that many processors, the car at the origin and a PedestrianManager pooling a pedestrian walking at 5.</summary>
+    /// <summary>Game manager, recorder, a device with that many processors, the car at the origin and a PedestrianManager pooling a recorded pedestrian walking at 5.</summary>
     private PedestrianManager Manager(int defaultPool, int processors = 4, params PedestrianPoolSize[] pool)
     {
         game = NewGameManager();
@@ -28,18 +28,22 @@ public class PedestrianTests : SceneTest, IDisposable
         new GameObject("Car").AddComponent<Car>();
         routes = new GameObject("Routes").AddComponent<TrafficRouteContainer>();
         GameObject prefab = new GameObject("Pedestrian");
-        prefab.AddComponent<Animator>();
-        prefab.AddComponent<CapsuleCollider>();
-        prefab.AddComponent<MeshRenderer>();
-        prefab.AddComponent<NavMeshAgent>();
-        PedestrianBehaviour pedestrian = prefab.AddComponent<PedestrianBehaviour>();
+        GameObject body = new GameObject("Body");
+        body.transform.SetParent(prefab.transform);
+        body.AddComponent<Animator>();
+        body.AddComponent<CapsuleCollider>();
+        body.AddComponent<MeshRenderer>();
+        body.AddComponent<NavMeshAgent>();
+        PedestrianBehaviour pedestrian = body.AddComponent<PedestrianBehaviour>();
         pedestrian.minMoveSpeed = pedestrian.maxMoveSpeed = 5f;
+        prefab.AddComponent<GameStateRecording.PedestrianStateRecorder>();
 
         GameObject managerObject = new GameObject("Pedestrians");
         managerObject.SetActive(false);
         PedestrianManager manager = managerObject.AddComponent<PedestrianManager>();
         manager.pedestrianData.Add(new PedestrianPoolData { pedestrianPrefab = prefab, defaultPedestrianPool = defaultPool, pedestrianPool = pool.ToList() });
         managerObject.SetActive(true);
+        prefab.SetActive(false);
         return manager;
     }
 
@@ -101,6 +105,25 @@ public class PedestrianTests : SceneTest, IDisposable
         Assert.All(manager.GetComponentsInChildren<PedestrianBehaviour>(true), p => Assert.False(p.gameObject.activeSelf));
     }
 
+    [Fact]
+    public void PedestriansSpawnInTheRingAroundACarWithItsTrailerBeside()
+    {
+        PedestrianManager manager = Manager(1);
+        GameObject trailer = new GameObject("Trailer");
+        trailer.SetActive(false);
+        trailer.AddComponent<BicycleTrailer>().attachingPoints = new List<Transform>();
+        trailer.SetActive(true);
+        Group(PointType.Pavement, 0, 250, 260, 270);
+        Frames(1);
+        Assert.Empty(manager.ActivePedestrians);
+
+        // The car, its trailer just behind, drives up to 120 m from the line.
+        game.Vehicle.transform.position = new Vector3(140, 0, 0);
+        trailer.transform.position = new Vector3(137, 0, 0);
+        Frames(5);
+        Assert.Equal(260f, Assert.Single(manager.ActivePedestrians).PedestrianPosition.x);
+    }
+
     /// <summary>A pavement line to a lit crossing (West: red until 12 s) and two lines on; one pedestrian in sight at x = 10.</summary>
     private PedestrianBehaviour WalkToCrossing(out TrafficLineGroup crossingGroup, out TrafficLineGroup after, out TrafficLineGroup other)
     {
@@ -127,10 +150,14 @@ public class PedestrianTests : SceneTest, IDisposable
         PedestrianBehaviour pedestrian = WalkToCrossing(out TrafficLineGroup crossingGroup, out _, out TrafficLineGroup other);
         Assert.Equal(10f, pedestrian.PedestrianPosition.x);
 
-        Frames(100, 0.1f); // t = 10: waits at the crossing's last point, light red, connection 0 chosen
+        Frames(100, 0.1f); // t = 10: waits at the crossing's last point, light red, the last connection chosen
         Assert.Same(crossingGroup, pedestrian.CurrentGroup);
         Assert.InRange(pedestrian.PedestrianPosition.x, 34.2f, 35.8f);
-        pedestrian.NextGroup = 1; // a refused crossing keeps the group chosen
+        Assert.Equal(1, pedestrian.NextGroup); // a refused crossing keeps the group chosen
+        GameStateRecorder.Instance.StartRewind();
+        Frames(10, 0.1f);
+        GameStateRecorder.Instance.StopRewind(); // back to t = 9, still waiting with no next point
+        Assert.Null(pedestrian.NextPoint);
         Frames(25, 0.1f); // green since 12
         Assert.Same(other, pedestrian.CurrentGroup);
         Assert.True(pedestrian.Agent.velocity.magnitude > 4f);

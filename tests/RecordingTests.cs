@@ -106,7 +106,13 @@ public class RecordingTests : SceneTest
         wheel.angularVelocity = -10;
         Run(1.5f, pose);
 
-        Rewind(0.8f);
+        // Back in reverse gear, the automatic gearbox stays reversed on every frame.
+        Rewind(0.2f, false);
+        Assert.True(controller.reverse);
+        Frames(1);
+        Assert.True(controller.reverse);
+        Frames(29);
+        recorder.StopRewind();
 
         Assert.Equal(0.7f, game.ElapsedTime, 0.001f);
         Assert.Equal(7f, car.transform.position.x, 0.01f);
@@ -142,8 +148,8 @@ public class RecordingTests : SceneTest
         axles.allWheels = new[] { front, rear };
         BikeDynamics dynamics = go.AddComponent<BikeDynamics>();
         dynamics.chassis = ChildObject(dynamics, "Chassis");
-        go.AddComponent<BikeDrivetrain>();
-        go.AddComponent<TouchScreenBikeController>();
+        go.AddComponent<BikeDrivetrain>().gear = 0; // reverse
+        TouchScreenBikeController controller = go.AddComponent<TouchScreenBikeController>();
         go.AddComponent<BikeSoundController>();
         go.AddComponent<UnityBikeStateRecorder>();
         go.AddComponent<Bike>();
@@ -157,7 +163,11 @@ public class RecordingTests : SceneTest
             front.steeringBar.transform.localRotation = Quaternion.Euler(0, 30 * t, 0);
             dynamics.horizontalLean = t;
         });
-        Rewind(0.8f);
+        Rewind(0.78f, false);
+        Assert.True(controller.reverse);
+        Frames(1);
+        Assert.True(controller.reverse);
+        recorder.StopRewind();
 
         Assert.Equal(7f, go.transform.position.x, 0.01f);
         Assert.True(Quaternion.Angle(Quaternion.Euler(0, 0, 7), dynamics.chassis.transform.localRotation) < 0.1f);

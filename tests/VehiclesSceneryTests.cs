@@ -162,6 +162,9 @@ public class VehiclesSceneryTests : SceneTest
     {
         Random.InitState(3);
         BoatBehaviour boat = NewBoat(out ParticleSystem particle);
+        System.IO.TextWriter stderr = System.Console.Error;
+        System.IO.StringWriter errors = new System.IO.StringWriter();
+        System.Console.SetError(errors);
         Frames(1);
         Assert.True(boat.IsWaiting);
         Assert.False(particle.isPlaying);
@@ -172,6 +175,9 @@ public class VehiclesSceneryTests : SceneTest
         Frames(100);
         Vector3 p = boat.transform.position;
         Assert.True(p.z > 5f && p.x > 1f && boat.transform.eulerAngles.y > 10f, "sails turning toward node 1: " + p);
+        System.Console.SetError(stderr);
+        // Leaving the node it waited on turns it by nothing: no invalid rotation is logged.
+        Assert.Equal("", errors.ToString());
     }
 
     [Fact]
@@ -179,8 +185,15 @@ public class VehiclesSceneryTests : SceneTest
     {
         Random.InitState(3);
         BoatBehaviour boat = NewBoat(out ParticleSystem particle);
-        Frames(320);
-        Assert.True(boat.IsWaiting);
+        Frames(21);
+        float farthest = 0;
+        for (int i = 0; i < 2000 && !boat.IsWaiting; i++)
+        {
+            farthest = Mathf.Max(farthest, boat.transform.position.z);
+            Frames(1);
+        }
+        // It sails on to the last node before it waits again.
+        Assert.True(farthest > 57f, "farthest " + farthest);
         Assert.False(particle.isPlaying);
         Assert.Equal(-1, boat.direction);
         Assert.Equal(boat.movementRoute[2].position, boat.transform.position);

@@ -219,10 +219,12 @@ public class WaypointsTests : SceneTest
 
     private WaypointArrow Arrows()
     {
-        new GameObject("Car").AddComponent<Vehicle>();
+        new GameObject("Car").AddComponent<Vehicle>().transform.position = new Vector3(0, 5, 0);
         WaypointArrow arrows = new GameObject("Arrows").AddComponent<WaypointArrow>();
         arrows.gameplayArrowPrefab = new GameObject("ArrowPrefab");
-        arrows.gameplayArrowPrefab.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+        GameObject model = new GameObject("Model");
+        model.transform.SetParent(arrows.gameplayArrowPrefab.transform);
+        model.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
         arrows.carCameraTransform = new GameObject("Camera").transform;
         arrows.waypointArrowColor = Color.green;
         return arrows;
@@ -235,7 +237,7 @@ public class WaypointsTests : SceneTest
 
     private static Renderer Model(WaypointArrow arrows, int index)
     {
-        return arrows.transform.GetChild(index).GetComponent<Renderer>();
+        return arrows.transform.GetChild(index).GetComponentInChildren<Renderer>();
     }
 
     [Fact]
@@ -256,6 +258,7 @@ public class WaypointsTests : SceneTest
         Frames(80);
         Near(Vector3.right, Forward(arrows, 0));
         Near(Vector3.left, Forward(arrows, 1));
+        Near(new Vector3(0, 5, 0), Model(arrows, 0).transform.position); // drawn at the car
 
         Visit(first);
         Frames(80);

@@ -50,7 +50,8 @@ namespace ParkingGame.Levels {
         }
 
         private void HandleTriggerExit (Collider obj) {
-            if (obj.gameObject.layer != vehicleLayer) {
+            // An exit of a collider counted before a reset has nothing left to take away.
+            if (obj.gameObject.layer != vehicleLayer || colliderCount == 0) {
                 return;
             }
             colliderCount--;

@@ -92,7 +92,10 @@ namespace ParkingGame.Traffic_v2 {
             }
             if (Initialized) {
                 Agent.enabled = true;
-                Agent.SetDestination (NextPoint.cachedGlobalPosition + pointOffset);
+                // NextPoint is null while waiting at a refused crossing; LateUpdate retries it.
+                if (NextPoint != null) {
+                    Agent.SetDestination (NextPoint.cachedGlobalPosition + pointOffset);
+                }
             }
         }
 
@@ -152,7 +155,7 @@ namespace ParkingGame.Traffic_v2 {
                 NextPoint = CurrentGroup.points [CurrentPoint.pointId + 1];
             } else if (CurrentGroup != null && CurrentGroup.NextGroups.Count > 0) {
                 if (NextGroup == -1) {
-                    NextGroup = Random.Range (0, CurrentGroup.NextGroups.Count - 1);
+                    NextGroup = Random.Range (0, CurrentGroup.NextGroups.Count);
                 }
                 TrafficLineGroup newGroup = CurrentGroup.NextGroups [NextGroup].group;
 

@@ -224,7 +224,7 @@ namespace ParkingGame.Traffic_v2
         {
             // Resets every recorder under this object before spawning, so that recorded state from
             // a previous run is not replayed onto the new pedestrians.
-            GameStateRecording.PedestrianStateRecorder[] pedestrians = GetComponentsInChildren<GameStateRecording.PedestrianStateRecorder>();
+            GameStateRecording.PedestrianStateRecorder[] pedestrians = GetComponentsInChildren<GameStateRecording.PedestrianStateRecorder>(true);
             for (int i = 0; i < pedestrians.Length; i++)
             {
                 pedestrians[i].RestartClear();
@@ -308,9 +308,9 @@ namespace ParkingGame.Traffic_v2
 					for (int c = 0; GameManager.Instance.Trailers != null && c < GameManager.Instance.Trailers.Length && spawn; c++)
 					{
 						distance = (spawns[i].cachedGlobalPosition - GameManager.Instance.Trailers[c].transform.position).sqrMagnitude;
-						// A point in the same ring around any trailer is rejected, so trailers
-						// block spawns at the same distances the vehicle allows them.
-						if (distance >= spawnFromDinstance * spawnFromDinstance && distance <= Mathf.Pow(spawnFromDinstance + spawnRange, 2))
+						// A point nearer than spawnFromDinstance to any trailer is rejected, so
+						// pedestrians do not appear in sight of a trailer either.
+						if (distance < spawnFromDinstance * spawnFromDinstance)
 						{
 							spawn = false;
 							break;
