@@ -109,17 +109,14 @@ public class PedestrianTests : SceneTest, IDisposable
     public void PedestriansSpawnInTheRingAroundACarWithItsTrailerBeside()
     {
         PedestrianManager manager = Manager(1);
-        GameObject trailer = new GameObject("Trailer");
-        trailer.SetActive(false);
-        trailer.AddComponent<BicycleTrailer>().attachingPoints = new List<Transform>();
-        trailer.SetActive(true);
+        Transform trailer = Trailer(0).transform;
         Group(PointType.Pavement, 0, 250, 260, 270);
         Frames(1);
         Assert.Empty(manager.ActivePedestrians);
 
         // The car, its trailer just behind, drives up to 120 m from the line.
         game.Vehicle.transform.position = new Vector3(140, 0, 0);
-        trailer.transform.position = new Vector3(137, 0, 0);
+        trailer.position = new Vector3(137, 0, 0);
         Frames(5);
         Assert.Equal(260f, Assert.Single(manager.ActivePedestrians).PedestrianPosition.x);
     }

@@ -58,6 +58,21 @@ public abstract class SceneTest
         new GameObject("Device").AddComponent<ParkingGame.Performance.DevicePerformance>();
     }
 
+    /// <summary>A trailer with n attach points, set up before its Awake as a scene would.</summary>
+    protected static BicycleTrailer Trailer(int points)
+    {
+        GameObject go = new GameObject("Trailer");
+        go.SetActive(false);
+        BicycleTrailer trailer = go.AddComponent<BicycleTrailer>();
+        trailer.attachingPoints = new List<Transform>();
+        for (int i = 0; i < points; i++)
+        {
+            trailer.attachingPoints.Add(new GameObject("Point" + i).transform);
+        }
+        go.SetActive(true);
+        return trailer;
+    }
+
     /// <summary>A collider on the Vehicle layer, as the player's car carries.</summary>
     protected static BoxCollider VehicleCollider(string name = "VehicleCollider")
     {

@@ -30,21 +30,6 @@ public class WaypointsTests : SceneTest
         target.gameObject.SendMessage("OnTriggerEnter", VehicleCollider());
     }
 
-    /// <summary>A trailer with n attach points, set up before its Awake as a scene would.</summary>
-    private static BicycleTrailer Trailer(int points)
-    {
-        GameObject go = new GameObject("Trailer");
-        go.SetActive(false);
-        BicycleTrailer trailer = go.AddComponent<BicycleTrailer>();
-        trailer.attachingPoints = new System.Collections.Generic.List<Transform>();
-        for (int i = 0; i < points; i++)
-        {
-            trailer.attachingPoints.Add(new GameObject("Point" + i).transform);
-        }
-        go.SetActive(true);
-        return trailer;
-    }
-
     [Fact]
     public void TrailerTakesBikesOnFreePointsInOrderAndADetachFreesOne()
     {
