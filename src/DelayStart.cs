@@ -16,8 +16,8 @@ public class DelayStart : MonoBehaviour
 
     void Awake()
     {
-        GameManager.Instance.VehicleLoaded += new System.Action(this.HandleVehicleLoaded);
-        GameManager.Instance.LevelLoaded += new System.Action(this.HandleLevelLoaded);
+        GameManager.Instance.VehicleLoaded += HandleVehicleLoaded;
+        GameManager.Instance.LevelLoaded += HandleLevelLoaded;
         number.text = string.Empty;
     }
 
@@ -52,10 +52,8 @@ public class DelayStart : MonoBehaviour
     {
         if (GameManager.Instance)
         {
-            // A new delegate for the same method and target compares equal, so this removes the
-            // handler added in Awake.
-            GameManager.Instance.VehicleLoaded -= new System.Action(this.HandleVehicleLoaded);
-            GameManager.Instance.LevelLoaded -= new System.Action(this.HandleLevelLoaded);
+            GameManager.Instance.VehicleLoaded -= HandleVehicleLoaded;
+            GameManager.Instance.LevelLoaded -= HandleLevelLoaded;
         }
     }
 
