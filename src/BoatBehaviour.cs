@@ -140,7 +140,7 @@ public class BoatBehaviour : MonoBehaviour
         // Arrival radius of 3 units.
         if (Vector3.Distance(transform.position, transform.TransformPoint(relativeDirection)) < 3f)
         {
-            currentRouteIndex = (direction < 0 ? currentRouteIndex -= 1 : currentRouteIndex += 1) % movementRoute.Length;
+            currentRouteIndex = (direction < 0 ? currentRouteIndex - 1 : currentRouteIndex + 1) % movementRoute.Length;
             // Passing either end of the route (the index wraps to 0 going forward, or drops to
             // -1 going backward) places the boat on a new start node and makes it wait.
             if (currentRouteIndex == (direction < 0 ? -1 : 0))
