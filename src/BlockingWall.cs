@@ -143,7 +143,6 @@ public class BlockingWall : Obstacle
     /// </summary>
     private void register()
     {
-        bool activateTrue = true;
         // -1 means no waypoint. Any other index must exist in the waypoint list.
         if (waypointIndex != -1 && WaypointManager.Instance != null)
         {
@@ -152,7 +151,7 @@ public class BlockingWall : Obstacle
             {
                 WaypointManager.Instance.Waypoints[waypointIndex].registerWallToActivate(gameObject);
             }
-            else if (deActivateAfterWaypointVisited == activateTrue)
+            else if (deActivateAfterWaypointVisited)
             {
                 WaypointManager.Instance.Waypoints[waypointIndex].registerWallToDeactivate(gameObject);
             }

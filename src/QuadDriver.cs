@@ -74,8 +74,6 @@ public class QuadDriver : MonoBehaviour {
 			ikLeftHand = true;
 			ikRightHand = true;
 			
-			float runSpeed = Mathf.Abs(steering);
-			
 			animator.SetFloat("STEER", steering);
 			animator.SetBool("DRIVE", true);
 			animator.SetBool("REVERSE", false);

@@ -166,7 +166,7 @@ namespace ParkingGame.Traffic_v2
 
         void CreatePedestrianInstnace(PedestrianPoolData poolData, string prefix)
         {
-            GameObject tempGo = (GameObject)Instantiate(poolData.pedestrianPrefab);
+            GameObject tempGo = Instantiate(poolData.pedestrianPrefab);
             tempGo.transform.parent = transform;
             PedestrianBehaviour tempPB = tempGo.GetComponentInChildren<PedestrianBehaviour>();
             _pedestrianInstances.Add(tempPB);
