@@ -83,7 +83,7 @@ namespace GameStateRecording
         {
             base.SetFrame(time);
 
-            SetVehicleParamsState(time);
+            SetPedestrianParamsState(time);
         }
 
         public override void StartRewind(float time)
@@ -221,7 +221,7 @@ namespace GameStateRecording
             _pedestrianBehaviour.PedestrianTransform.rotation = bodyRotation;
         }
 
-        private void SetVehicleParamsState(float time)
+        private void SetPedestrianParamsState(float time)
         {
             _pedestrianBehaviour.Initialized = _pedestrianState.initialized.GetValue(time);
 
