@@ -11,7 +11,7 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 /// <summary>
-/// Level elements (jobs 1-10), each started by its own script in a scene whose GameManager loads the level.
+/// Level elements, each started by its own script in a scene whose GameManager loads the level.
 /// </summary>
 public class LevelElementsTests : SceneTest, IDisposable
 {
@@ -41,7 +41,7 @@ public class LevelElementsTests : SceneTest, IDisposable
     }
 
     [Fact]
-    public void Job1_BirdsTakeOffOnVehicleAndResetOnLoadAndRestart()
+    public void BirdsTakeOffOnVehicleAndResetOnLoadAndRestart()
     {
         GameManager gm = NewGameManager();
         GameObject go = new GameObject("Birds");
@@ -82,7 +82,7 @@ public class LevelElementsTests : SceneTest, IDisposable
     }
 
     [Fact]
-    public void Job2_BlockingWallAnimatesSharedMaterialAndKeepsParams()
+    public void BlockingWallAnimatesSharedMaterialAndKeepsParams()
     {
         NewGameManager();
         Material pointing = new Material(Shader.Find("Unlit")), scaling = new Material(pointing);
@@ -129,7 +129,7 @@ public class LevelElementsTests : SceneTest, IDisposable
     }
 
     [Fact]
-    public void Job3_HintShownOnceUntilRearmed()
+    public void HintShownOnceUntilRearmed()
     {
         GameManager gm = NewGameManager();
         (HintsTrigger trigger, GameObject hint) = NewHint();
@@ -162,7 +162,7 @@ public class LevelElementsTests : SceneTest, IDisposable
     }
 
     [Fact]
-    public void Job4_SignTextShowsWhileVehicleInsideAndKeepsParams()
+    public void SignTextShowsWhileVehicleInsideAndKeepsParams()
     {
         GameManager gm = NewGameManager();
         TextTrigger textTrigger = NewSign(out GameObject fontObject, out GameObject area);
@@ -209,7 +209,7 @@ public class LevelElementsTests : SceneTest, IDisposable
     }
 
     [Fact]
-    public void Job5_GhostSettingsKeptThroughLevelFile()
+    public void GhostSettingsKeptThroughLevelFile()
     {
         NewGameManager();
         GhostLevelElement ghost = new GameObject("Ghost").AddComponent<GhostLevelElement>();
@@ -256,7 +256,7 @@ public class LevelElementsTests : SceneTest, IDisposable
     }
 
     [Fact]
-    public void Job6_DeliveryFinishesOnlyWhileSlowVehicleInside()
+    public void DeliveryFinishesOnlyWhileSlowVehicleInside()
     {
         GameManager gm = NewGameManager();
         Minimap map = NewMinimap();
@@ -335,7 +335,7 @@ public class LevelElementsTests : SceneTest, IDisposable
     }
 
     [Fact]
-    public void Job7_CountdownLetsCarDriveAtGo()
+    public void CountdownLetsCarDriveAtGo()
     {
         NewGameManager();
         DelayStart delay = NewDelayStart();
@@ -403,7 +403,7 @@ public class LevelElementsTests : SceneTest, IDisposable
     }
 
     [Fact]
-    public void Job8_TimeOfDayFollowsLocalHourOnLoadAndRestart()
+    public void TimeOfDayFollowsLocalHourOnLoadAndRestart()
     {
         GameManager gm = NewGameManager();
         RealTimeManager manager = NewRealTime();
@@ -462,7 +462,7 @@ public class LevelElementsTests : SceneTest, IDisposable
     }
 
     [Fact]
-    public void Job9_LevelTypePicksSettingsAndDestroyRestoresConfig()
+    public void LevelTypePicksSettingsAndDestroyRestoresConfig()
     {
         NewGameManager();
         GameObject mapObject = NewMinimap().map;
@@ -483,7 +483,7 @@ public class LevelElementsTests : SceneTest, IDisposable
     }
 
     [Fact]
-    public void Job10_MinimapCameraRegisteredWithFourThirdsAspect()
+    public void MinimapCameraRegisteredWithFourThirdsAspect()
     {
         GameObject go = new GameObject("MinimapCamera");
         Camera camera = go.AddComponent<Camera>();

@@ -6,7 +6,7 @@ using UnityStandardAssets.Water;
 using Xunit;
 
 /// <summary>
-/// Vehicles, scenery and device class (jobs 25-33), each started by its own script.
+/// Vehicles, scenery and device class, each started by its own script.
 /// </summary>
 public class VehiclesSceneryTests : SceneTest
 {
@@ -31,7 +31,7 @@ public class VehiclesSceneryTests : SceneTest
     }
 
     [Fact]
-    public void Job25_CarDriverTurnsTheWheelAndPinsTheHands()
+    public void CarDriverTurnsTheWheelAndPinsTheHands()
     {
         GameObject car = new GameObject("Car");
         CarController controller = car.AddComponent<CarController>();
@@ -67,7 +67,7 @@ public class VehiclesSceneryTests : SceneTest
     }
 
     [Fact]
-    public void Job26_QuadDriverSteersDrivesAndPinsTheHands()
+    public void QuadDriverSteersDrivesAndPinsTheHands()
     {
         QuadDriver driver = NewQuad(out Drivetrain drivetrain, out Animator animator);
         Frames(2);
@@ -99,7 +99,7 @@ public class VehiclesSceneryTests : SceneTest
     }
 
     [Fact]
-    public void Job27_BikeBrakeLightsRiseWhileBrakingAndFallAfterRelease()
+    public void BikeBrakeLightsRiseWhileBrakingAndFallAfterRelease()
     {
         GameObject bike = new GameObject("Bike");
         BikeController controller = bike.AddComponent<BikeController>();
@@ -120,7 +120,7 @@ public class VehiclesSceneryTests : SceneTest
     }
 
     [Fact]
-    public void Job28_NavmeshObstacleShrinksWithTheVehiclesSpeed()
+    public void NavmeshObstacleShrinksWithTheVehiclesSpeed()
     {
         GameObject car = new GameObject("Car");
         Rigidbody body = car.AddComponent<Rigidbody>();
@@ -158,7 +158,7 @@ public class VehiclesSceneryTests : SceneTest
     }
 
     [Fact]
-    public void Job29_BoatWaitsAtARouteEndThenSailsTurningTowardTheNextNode()
+    public void BoatWaitsAtARouteEndThenSailsTurningTowardTheNextNode()
     {
         Random.InitState(3);
         BoatBehaviour boat = NewBoat(out ParticleSystem particle);
@@ -203,7 +203,7 @@ public class VehiclesSceneryTests : SceneTest
     }
 
     [Fact]
-    public void Job30_PostEffectsOfTheDeviceClassOrFasterAreDestroyedAtStart()
+    public void PostEffectsOfTheDeviceClassOrFasterAreDestroyedAtStart()
     {
         NewDevice(2); // a Low device
         GameObject camera = new GameObject("Camera");
@@ -234,7 +234,7 @@ public class VehiclesSceneryTests : SceneTest
     }
 
     [Fact]
-    public void Job31_WaterFollowsTheDeviceClassWhenItInitialisesAndChanges()
+    public void WaterFollowsTheDeviceClassWhenItInitialisesAndChanges()
     {
         NewDevice(6); // a High device
         Water water = NewWater();
@@ -269,7 +269,7 @@ public class VehiclesSceneryTests : SceneTest
     }
 
     [Fact]
-    public void Job32_OneShotCameraObjectIsDestroyedAtStart()
+    public void OneShotCameraObjectIsDestroyedAtStart()
     {
         GameObject go = new GameObject("SnapshotCamera");
         go.AddComponent<Camera>();
@@ -280,7 +280,7 @@ public class VehiclesSceneryTests : SceneTest
     }
 
     [Fact]
-    public void Job33_RuntimeBatchingCombinesAtStartKeepingTheChildren()
+    public void RuntimeBatchingCombinesAtStartKeepingTheChildren()
     {
         GameObject root = new GameObject("Buildings");
         MeshRenderer house = Child("House", root).gameObject.AddComponent<MeshRenderer>();
